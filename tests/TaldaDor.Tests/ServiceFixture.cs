@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using TaldaDor.ServiceStub;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TaldaDor.Tests
+{
+    /// <summary>
+    /// The service stand-in, started once on a free loopback port with stubs/Server/seed.json.
+    /// </summary>
+    public class ServiceFixture : IDisposable
+    {
+        public ServiceFixture()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            Server = new StubServer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json"));
+            Server.Start(Port);
+        }
+
+        public int Port { get; }
+
+        /// <summary>Base address for DalvovioRestApiProxy and the add-in's registry value Url.</summary>
+        public string BaseAddress => $"http://127.0.0.1:{Port}/API.aspx/";
+
+        public StubServer Server { get; }
+
+        public void Dispose()
+        {
+            Server.Stop();
+        }
+    }
+
+    [CollectionDefinition("service")]
+    public class ServiceCollection : ICollectionFixture<ServiceFixture>
+    {
+    }
+}
