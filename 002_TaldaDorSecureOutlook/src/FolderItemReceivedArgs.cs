@@ -5,10 +5,6 @@ using System.Web;
 
 namespace TaldaDor.SecureOutlook
 {
-    /// <summary>
-    /// Callback given a message id and the seconds remaining before it expires.
-    /// </summary>
-    public delegate void ExpirationCallback(long messageId, long remainSeconds);
 
 }
 

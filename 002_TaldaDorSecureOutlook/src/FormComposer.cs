@@ -1,5 +1,4 @@
 using TaldaDor.Proxy.Dto.Commons;
-using TaldaDor.SecureOutlook.Data;
 using TaldaDor.SecureOutlook.Dialogs;
 using TaldaDor.SecureOutlook.Domain;
 using TaldaDor.SecureOutlook.Encryptor;
@@ -1449,7 +1448,7 @@ namespace TaldaDor.SecureOutlook
         {
             if (useOldMessageOptionsDialog)
             {
-                return new MessageOptionsDialog();
+                return new MessageSecurityOptionsDialog();
             } 
 
             return new MessageSecurityOptionsDialog();

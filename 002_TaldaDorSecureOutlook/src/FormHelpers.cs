@@ -1,9 +1,7 @@
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Tools.Outlook;
 using NLog;
-using TaldaDor.Proxy.Dto.Responses;
 using System.Drawing;
-using TaldaDor.Proxy.Dto.Requests;
 using TaldaDor.Proxy;
 using TaldaDor.SecureOutlook.Controls;
 using Microsoft.VisualStudio.Tools.Applications.Runtime;
@@ -14,6 +12,7 @@ namespace TaldaDor.SecureOutlook
 {
     public partial class FormHelpers
     {
+        private ImportedFormRegionBase _outlookForm;
         private UserForm _barPanel;
         private Label _statusLabel;
         private OlkLabel _accountLabel;

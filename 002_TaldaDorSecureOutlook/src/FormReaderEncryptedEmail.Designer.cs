@@ -3,6 +3,8 @@ namespace TaldaDor.SecureOutlook
     [System.ComponentModel.ToolboxItem(false)]
     partial class FormReaderEncryptedEmail : Microsoft.Office.Tools.Outlook.FormRegionBase
     {
+        private System.ComponentModel.IContainer components = null;
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
@@ -156,10 +158,27 @@ namespace TaldaDor.SecureOutlook
 
         #endregion
 
+        private System.Windows.Forms.Panel panelBar;
+        private System.Windows.Forms.Label labelUser;
+        private System.Windows.Forms.Label labelStatus;
+        private System.Windows.Forms.Label lblFromHeader;
+        private System.Windows.Forms.Label lblFromValue;
+        private System.Windows.Forms.Label lblSentHeader;
+        private System.Windows.Forms.Label lblSentValue;
+        private System.Windows.Forms.Label lblToHeader;
+        private System.Windows.Forms.Label lblToValue;
+        private System.Windows.Forms.Label lblCCHeader;
+        private System.Windows.Forms.Label lblCCValue;
+        private System.Windows.Forms.Label lblSubjectValue;
+        private System.Windows.Forms.Label lblSubjectHeader;
+        private System.Windows.Forms.WebBrowser message;
+
         [Microsoft.Office.Tools.Outlook.FormRegionMessageClass(Microsoft.Office.Tools.Outlook.FormRegionMessageClassAttribute.Note)]
         [Microsoft.Office.Tools.Outlook.FormRegionName("Encrypted Mail")]
         public partial class FormRegion1Factory : Microsoft.Office.Tools.Outlook.IFormRegionFactory
         {
+            private Microsoft.Office.Tools.Outlook.FormRegionManifest _Manifest;
+
             /// <summary>
             /// Occurs before the form region is initialized.
             /// </summary>
@@ -169,6 +188,7 @@ namespace TaldaDor.SecureOutlook
             /// </remarks>
             private void FormRegion1Factory_FormRegionInitializing(object sender, Microsoft.Office.Tools.Outlook.FormRegionInitializingEventArgs e)
             {
+                e.Cancel = Utils.extractMailAccessFromBody(((Microsoft.Office.Interop.Outlook.MailItem)e.OutlookItem).HTMLBody) == null;
             }
 
             public event Microsoft.Office.Tools.Outlook.FormRegionInitializingEventHandler FormRegionInitializing;

@@ -1,4 +1,4 @@
-using Ganss.XSS;
+using Ganss.Xss;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -587,7 +587,7 @@ namespace TaldaDor.SecureOutlook
             message.Dispose();
             message = null;
 
-            Marshal.ReleaseComObject(outlookMailItem);
+            Utils.ReleaseCOMObject(ref outlookMailItem);
             outlookMailItem = null;
         }
 
@@ -761,9 +761,9 @@ namespace TaldaDor.SecureOutlook
                     {
                         HtmlElementCollection imagesCollection = message.Document.Images;
                         //Elenco tutte le immagini
-                        if (content.fileParams.ContainsKey(AttachContentIdProperty))
+                        if (content.fileParams.ContainsKey(Constants.AttachContentIdProperty))
                         {
-                            string contentId = content.fileParams[AttachContentIdProperty];
+                            string contentId = content.fileParams[Constants.AttachContentIdProperty];
 
                             //Elemento con immagine da sostituire
                             HtmlElement imgElement = getImageElement(imagesCollection, contentId);
@@ -1387,7 +1387,7 @@ namespace TaldaDor.SecureOutlook
                 var session = ThisAddIn.OutlookApplication.Session;
                 //Retrieve current item from session
                 mailItem = new MailItemProxy(session.GetItemFromID(_mailItemId, _storeId), false);
-                Marshal.ReleaseComObject(session);
+                Utils.ReleaseCOMObject(ref session);
             }
             catch (Exception ex)
             {

@@ -183,10 +183,8 @@ namespace TaldaDor.SecureOutlook
             helpers.UpdateStatus("dalvovio_unencrypted_email");
 
             // The item is released here because it came from the OutlookItem COM wrapper; every
-            // use of it must finish above this line. If the cast on the first line yields null
-            // (the item is not a MailItem), ReleaseComObject throws, so only mail items should
-            // reach this form.
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(outlookItem);
+            // use of it must finish above this line.
+            Utils.ReleaseCOMObject(ref outlookItem);
             outlookItem = null;
         }
 

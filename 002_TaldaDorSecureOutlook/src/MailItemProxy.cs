@@ -1,5 +1,5 @@
-using TaldaDor.SecureOutlook.Utils;
 using Microsoft.Office.Interop.Outlook;
+using Exception = System.Exception;
 using System;
 using System.Runtime.InteropServices;
 
@@ -56,7 +56,7 @@ namespace TaldaDor.SecureOutlook
                 // does not keep it alive.
                 MAPIFolder folder = (MAPIFolder)(_mailItem.Parent);
                 storeId = folder.StoreID;
-                Marshal.ReleaseComObject(folder);
+                Utils.ReleaseCOMObject(ref folder);
 
                 return storeId;
             }

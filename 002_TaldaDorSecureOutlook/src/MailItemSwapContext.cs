@@ -1,11 +1,8 @@
 using TaldaDor.Proxy.Dto.Response;
-using TaldaDor.SecureOutlook.Data;
-using TaldaDor.SecureOutlook.Data.Dto;
 using System;
 using System.Web;
 using TaldaDor.Proxy;
 using TaldaDor.Proxy.Dto.Enums;
-using TaldaDor.SecureOutlook.Utils;
 using TaldaDor.SecureOutlook.Controls;
 using NLog;
 

@@ -6,7 +6,7 @@ namespace TaldaDor.SecureOutlook
     {
         public static bool IsEncryptedEmail(MailItem mailItem)
         {
-            string propValue = Utils.GetMailPropertyValue(mailItem, BaseMailSend.PROP_DALVOVIO_ENCRYPTED);
+            string propValue = Utils.GetMailPropertyValue(mailItem, SubmissionMailRequestProps.PROP_ENCRYPTED);
             // Only the exact string "Yes" counts as encrypted; a missing or other value reads as
             // not encrypted.
             return propValue == "Yes";
@@ -15,11 +15,11 @@ namespace TaldaDor.SecureOutlook
         {
             if (encrypted)
             {
-                Utils.SetMailPropertyValue(mailItem, BaseMailSend.PROP_DALVOVIO_ENCRYPTED, "Yes");
+                Utils.SetMailPropertyValue(mailItem, SubmissionMailRequestProps.PROP_ENCRYPTED, "Yes");
             }
             else
             {
-                Utils.SetMailPropertyValue(mailItem, BaseMailSend.PROP_DALVOVIO_ENCRYPTED, "No");
+                Utils.SetMailPropertyValue(mailItem, SubmissionMailRequestProps.PROP_ENCRYPTED, "No");
             }
         }
     }

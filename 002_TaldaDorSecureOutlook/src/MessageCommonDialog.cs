@@ -1,4 +1,3 @@
-using TaldaDor.SecureOutlook.Utils;
 
 namespace TaldaDor.SecureOutlook {
     using System;

@@ -2,7 +2,6 @@ using TaldaDor.Proxy;
 using TaldaDor.Proxy.Dto.Enums;
 using TaldaDor.Proxy.Dto.Response;
 using TaldaDor.SecureOutlook.Controls;
-using TaldaDor.SecureOutlook.Utils;
 using Newtonsoft.Json;
 using System;
 using System.Net;
@@ -160,7 +159,7 @@ namespace TaldaDor.SecureOutlook
                 // Se l'utente non può accedere ma ha esplicitamente indicato la personal key 
                 // come tipologia di accesso il sistema gli mostra la notifica che richiedeva
                 // di inserire la personal key
-                if (info.Access == Proxy.Dto.Enums.ShareAccessType.pk_accesskey ||
+                if (info.Access == Proxy.Dto.Enums.ShareAccessType.PrivateKey ||
                     (info.PrivateKey != null && info.PrivateKey.ToUpper() == "TRUE"))
                 {
                     log.Debug("MessageId: {0} - Tipologia di accesso personal Key. ", request.MessageId);
@@ -263,7 +262,7 @@ namespace TaldaDor.SecureOutlook
             DalvovioRestApiProxy proxy = null;
             // Free-access messages use a token built from the id instead of the user's token. For
             // example, id 42 gives "public_msg-42".
-            if (accessType == ShareAccessType.pk_free) {
+            if (accessType == ShareAccessType.NoLogin) {
                 proxy = new DalvovioRestApiProxy(ThisAddIn.WebApiEndPoint, ThisAddIn.WebApiKey, "public_msg-" + messageId, false);
             } else {
                 proxy = new DalvovioRestApiProxy(ThisAddIn.WebApiEndPoint, ThisAddIn.WebApiKey, token, false);

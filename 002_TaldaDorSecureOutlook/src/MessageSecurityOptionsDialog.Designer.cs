@@ -18,6 +18,7 @@ namespace TaldaDor.SecureOutlook {
             this.pnlTemplatePersonalized = new System.Windows.Forms.Panel();
             this.cmbTemplate = new System.Windows.Forms.ComboBox();
             this.cmbAccessLevel = new System.Windows.Forms.ComboBox();
+            this.btnTemplateOptions = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
             // lblTemplate
@@ -73,6 +74,14 @@ namespace TaldaDor.SecureOutlook {
             this.cmbAccessLevel.Name = "cmbAccessLevel";
             this.cmbAccessLevel.SelectedIndexChanged += new System.EventHandler(this.onAccessLevelChanged);
             // 
+            // btnTemplateOptions
+            // 
+            this.btnTemplateOptions.FlatAppearance.BorderColor = System.Drawing.Color.LightGray;
+            resources.ApplyResources(this.btnTemplateOptions, "btnTemplateOptions");
+            this.btnTemplateOptions.Name = "btnTemplateOptions";
+            this.btnTemplateOptions.UseVisualStyleBackColor = true;
+            this.btnTemplateOptions.Click += new System.EventHandler(this.onTemplateOptionsClick);
+            // 
             // MessageSecurityOptionsDialog
             // 
             this.AcceptButton = this.btnConfirm;
@@ -80,6 +89,7 @@ namespace TaldaDor.SecureOutlook {
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.Color.White;
             this.CancelButton = this.btnCancel;
+            this.Controls.Add(this.btnTemplateOptions);
             this.Controls.Add(this.cmbAccessLevel);
             this.Controls.Add(this.cmbTemplate);
             this.Controls.Add(this.pnlTemplatePersonalized);
@@ -104,5 +114,6 @@ namespace TaldaDor.SecureOutlook {
         private System.Windows.Forms.Panel pnlTemplatePersonalized;
         private System.Windows.Forms.ComboBox cmbTemplate;
         private System.Windows.Forms.ComboBox cmbAccessLevel;
+        private System.Windows.Forms.Button btnTemplateOptions;
     }
 }

@@ -309,13 +309,13 @@ namespace TaldaDor.SecureOutlook {
             // Asks only when a personal key is assigned, standalone personal keys are unsupported
             // and the new level is not PersonalKey.
             if (!ThisAddIn.Compatibility.SupportStandAlonePersonalKey && PersonalKeyAssigned) {
-                bool valueIsNotPersonalKey = getAccessLevel() != ShareAccessType.PersonalKey;
+                bool valueIsNotPersonalKey = getAccessLevel() != ShareAccessType.PrivateKey;
                 if (valueIsNotPersonalKey) {
                     DialogResult result = MessageDialogs.ShowConfirmDialogWithParent(this, "remove_personal_key_dialog_title", "remove_personal_key_dialog_label", "RemovePersonalKeyAccessLevel");
                     if (result == DialogResult.Cancel || result == DialogResult.No) {
                         // Reverting through setAccessLevel does not prompt again; accepting clears
                         // the flag so later changes do not ask.
-                        setAccessLevel(ShareAccessType.PersonalKey);
+                        setAccessLevel(ShareAccessType.PrivateKey);
                     }
                     else {
                         PersonalKeyAssigned = false;

@@ -186,7 +186,7 @@ namespace TaldaDor.SecureOutlook
                 {
                     // The form reference and the visible flag are kept, so OpenLoginDialog for the
                     // same account only brings it to front while suspended.
-                    _dialogForm.Close();
+                    _dialogForm.Hide();
                     this._suspended = true;
                 }
             }
@@ -234,9 +234,8 @@ namespace TaldaDor.SecureOutlook
 
         private void closeAction()
         {
-            // A close issued by SuspendLoginDialog lands here too; while suspended the form,
-            // account and visible flag are kept so the dialog can be reshown, and the caller's
-            // close action is not run.
+            // While suspended the form, account and visible flag are kept so the dialog can be
+            // reshown, and the caller's close action is not run.
             if (!_suspended)
             {
                 updateLastLocation(this._dialogForm);

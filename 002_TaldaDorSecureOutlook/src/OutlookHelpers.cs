@@ -1,5 +1,3 @@
-using TaldaDor.SecureOutlook.SQLiteDomain;
-using TaldaDor.SecureOutlook.Utils;
 using Microsoft.Office.Interop.Outlook;
 using NLog;
 using System;

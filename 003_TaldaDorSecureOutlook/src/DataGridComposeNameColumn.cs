@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using TaldaDor.SecureOutlook.Encryptor;
-using TaldaDor.SecureOutlook.Encryptor.FolderItem;
+using static TaldaDor.SecureOutlook.Encryptor.FolderItem;
 
 namespace TaldaDor.SecureOutlook
 {

@@ -146,7 +146,7 @@ namespace TaldaDor.SecureOutlook
 			try{
 				using(SQLiteCommand cmd = _connection.CreateCommand()) {
 
-					cmd.CommandText = "SELECT * FROM SubmissionMailRequest WHERE RequestId=@requestId";
+					cmd.CommandText = "SELECT * FROM SubmissionMailRequest WHERE Id=@requestId";
 					cmd.Parameters.Add(createParam(cmd, "RequestId",DbType.Int64, requestId));
 
 					reader = cmd.ExecuteReader();
@@ -224,7 +224,7 @@ namespace TaldaDor.SecureOutlook
 			try{
 				using(SQLiteCommand cmd = _connection.CreateCommand()) {
 					
-					cmd.CommandText = "SELECT * FROM SubmissionMailRequest WHERE RequestId=@RequestId";
+					cmd.CommandText = "SELECT * FROM SubmissionMailRequest WHERE Id=@RequestId";
 					cmd.Parameters.Add(createParam(cmd, "RequestId",DbType.Int64, requestId));
 					
 					reader = cmd.ExecuteReader();
@@ -383,7 +383,7 @@ namespace TaldaDor.SecureOutlook
 					cmd.CommandText = "SELECT * FROM Error WHERE RequestId=@RequestId";
 					cmd.Parameters.Add(createParam(cmd, "RequestId",DbType.UInt64, requestId));	
 					
-					SQLiteDataReader reader = cmd.ExecuteReader();
+					using SQLiteDataReader reader = cmd.ExecuteReader();
 					while(reader.Read()){
 						MessageError error = new MessageError();
 						error.Code = reader.GetString(2);
@@ -433,7 +433,7 @@ namespace TaldaDor.SecureOutlook
 					cmd.CommandText = "SELECT * FROM Property WHERE RequestId=@RequestId";
 					cmd.Parameters.Add(createParam(cmd, "RequestId",DbType.UInt64, requestId));	
 					
-					SQLiteDataReader reader = cmd.ExecuteReader();
+					using SQLiteDataReader reader = cmd.ExecuteReader();
 					while(reader.Read()){
 						SubmissionMailRequestProperty property = new SubmissionMailRequestProperty();
 						property.Name = reader.GetString(2);
@@ -491,7 +491,7 @@ namespace TaldaDor.SecureOutlook
 				SQLiteCommand cmd = _connection.CreateCommand();
 				cmd.CommandText = "SELECT * FROM Attachment WHERE RequestId=@RequestId";
 				cmd.Parameters.Add(createParam(cmd, "RequestId",DbType.UInt64, requestId));	
-				SQLiteDataReader reader = cmd.ExecuteReader();
+				using SQLiteDataReader reader = cmd.ExecuteReader();
 				while(reader.Read()){
 					SubmissionMailRequestAttachment attachment = new SubmissionMailRequestAttachment();
 					attachment.Description = reader.GetString(2);
@@ -580,7 +580,7 @@ namespace TaldaDor.SecureOutlook
 				using(SQLiteCommand cmd = _connection.CreateCommand()) {
 					cmd.CommandText = "SELECT * FROM AccountAssociation WHERE EMailAccount=@EmailAccount";
 					cmd.Parameters.Add(createParam(cmd, "EmailAccount", DbType.String, email));			
-					SQLiteDataReader reader = cmd.ExecuteReader();
+					using SQLiteDataReader reader = cmd.ExecuteReader();
 					if(reader.Read()){
 						resp = new AccountAssociation {
 							Id = (long)reader["Id"],
@@ -618,7 +618,7 @@ namespace TaldaDor.SecureOutlook
 				using(SQLiteCommand cmd = _connection.CreateCommand()) {
 
 					cmd.CommandText = "SELECT * FROM AccountAssociation";
-					SQLiteDataReader reader = cmd.ExecuteReader();
+					using SQLiteDataReader reader = cmd.ExecuteReader();
 					while(reader.Read()){
 						AccountAssociation ass = new AccountAssociation {
 							Id = (long)reader["Id"],
@@ -816,6 +816,7 @@ namespace TaldaDor.SecureOutlook
 		/// </summary>
 		private SQLiteParameter createParam(SQLiteCommand cmd, String name, DbType dbType, object val){
 			SQLiteParameter param = cmd.CreateParameter();
+			cmd.Parameters.NoCase = true;
 			param.ParameterName = name;
 			param.DbType = dbType;
 			param.Value = val;

@@ -30,7 +30,7 @@ namespace TaldaDor.SecureOutlook
         /// </summary>
         public OutlookWin32Window(IOLEWindow window)
         {
-            window.GetWindow(out _windowHandle);
+            if (window != null) window.GetWindow(out _windowHandle);
         }
 
         public OutlookWin32Window(long handle)

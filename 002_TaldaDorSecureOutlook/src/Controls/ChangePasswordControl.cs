@@ -38,8 +38,8 @@ namespace TaldaDor.SecureOutlook.Controls
             InitializeComponent();
 
             //setup Textboxes placeholder
-            this.SetTextBoxPlaceHolder(newPassword, "NewPasswordPlaceholder", '*');
-            this.SetTextBoxPlaceHolder(passwordConfirm, "ConfirmPasswordPlaceholder", '*');
+            UIUtils.SetTextBoxPlaceHolder(this, newPassword, "NewPasswordPlaceholder", '*');
+            UIUtils.SetTextBoxPlaceHolder(this, passwordConfirm, "ConfirmPasswordPlaceholder", '*');
         }
 
         /// <summary>
@@ -87,8 +87,8 @@ namespace TaldaDor.SecureOutlook.Controls
             {
                 this.Enable();
 
-                this.TextBoxShowPlaceHolder(this.newPassword, "NewPasswordPlaceholder");
-                this.TextBoxShowPlaceHolder(this.passwordConfirm, "ConfirmPasswordPlaceholder");
+                UIUtils.TextBoxShowPlaceHolder(this, this.newPassword, "NewPasswordPlaceholder");
+                UIUtils.TextBoxShowPlaceHolder(this, this.passwordConfirm, "ConfirmPasswordPlaceholder");
 
                 this.newPassword.Focus();
 
@@ -111,7 +111,7 @@ namespace TaldaDor.SecureOutlook.Controls
             var data = new LoginFormData
             {
                 Password = CurrentPassword,
-                NewPassword = this.TextBoxGetText(this.newPassword),
+                NewPassword = UIUtils.TextBoxGetText(this, this.newPassword),
                 Token = this.CurrentToken,
                 Account = CurrentAccount,
             };
@@ -126,13 +126,13 @@ namespace TaldaDor.SecureOutlook.Controls
         {
             // An empty field shows the mismatch message but keeps what was typed; only a real
             // mismatch resets the fields.
-            if (this.TextBoxGetText(this.newPassword) == string.Empty || this.TextBoxGetText(this.passwordConfirm) == string.Empty)
+            if (UIUtils.TextBoxGetText(this, this.newPassword) == string.Empty || UIUtils.TextBoxGetText(this, this.passwordConfirm) == string.Empty)
             {
                 showError("error_password_not_match");
                 return false;
             }
 
-            if (this.TextBoxGetText(this.newPassword) != this.TextBoxGetText(this.passwordConfirm))
+            if (UIUtils.TextBoxGetText(this, this.newPassword) != UIUtils.TextBoxGetText(this, this.passwordConfirm))
             {
                 showError("error_password_not_match");
                 this.Reset(); //Reset controls

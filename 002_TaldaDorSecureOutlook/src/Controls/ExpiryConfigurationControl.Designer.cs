@@ -2,7 +2,6 @@ using System.Drawing;
 using System;
 using System.Net.Mail;
 using System.Windows.Forms;
-using TaldaDor.SecureOutlook.Utils;
 
 namespace TaldaDor.SecureOutlook.Controls
 {

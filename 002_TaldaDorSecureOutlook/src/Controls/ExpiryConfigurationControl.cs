@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using TaldaDor.SecureOutlook.Domain;
-using TaldaDor.SecureOutlook.Utils;
 
 namespace TaldaDor.SecureOutlook.Controls
 {

@@ -433,7 +433,7 @@ namespace TaldaDor.SecureOutlook.Controls
                 {
                     // The server message may contain HTML entities and <br> tags; they are decoded
                     // and stripped before being shown in a plain message box.
-                    string message = HttpUtility.HtmlDecode(ApiHelper.Deserialize<MessageContainer>(webResponse.GetContent()).Message).Replace("<br>", string.Empty);
+                    string message = HttpUtility.HtmlDecode(ApiHelper.Deserialize<ErrorResponse>(webResponse.GetContent()).Message).Replace("<br>", string.Empty);
                     MessageDialogs.ShowErrorMessageWithParent(this, message);
                     base.GetCurrentControl<ChangePasswordControl>().Reset();
                     loginFailure();

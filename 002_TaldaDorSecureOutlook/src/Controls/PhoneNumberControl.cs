@@ -6,7 +6,7 @@ namespace TaldaDor.SecureOutlook.Controls
     using Outlook = Microsoft.Office.Interop.Outlook;
 
     using NLog;
-    using libphonenumber;
+    using PhoneNumbers;
 
     public partial class PhoneNumberControl : UserControl
     {
@@ -138,7 +138,7 @@ namespace TaldaDor.SecureOutlook.Controls
                 {
                     // A null default region means the number must carry its own country code.
                     // Parse errors throw and land in the catch below.
-                    result = PhoneNumberUtil.Instance.Parse(this.TelephoneNumber, null).IsValidNumber;
+                    result = PhoneNumberUtil.GetInstance().IsValidNumber(PhoneNumberUtil.GetInstance().Parse(this.TelephoneNumber, null));
                     if (!result)
                         this.ErrorMessage = UIUtils.GetContainerLocalizedLabel(this, "phone_number_error_invalid_format");
                 }

@@ -19,18 +19,18 @@ namespace TaldaDor.SecureOutlook.Controls
             InitializeComponent();
 
             //setup Textboxes placeholder
-            this.SetTextBoxPlaceHolder(this.PrivateKey, "privateKeyPlaceHolder", '*');
-            this.SetTextBoxPlaceHolder(this.PrivateKeyConfirm, "privateKeyConfirmPlaceHolder", '*');
-            this.SetTextBoxPlaceHolder(this.PrivateKeyHint, "privateKeyHintPlaceHolder");
+            UIUtils.SetTextBoxPlaceHolder(this, this.PrivateKey, "privateKeyPlaceHolder", '*');
+            UIUtils.SetTextBoxPlaceHolder(this, this.PrivateKeyConfirm, "privateKeyConfirmPlaceHolder", '*');
+            UIUtils.SetTextBoxPlaceHolder(this, this.PrivateKeyHint, "privateKeyHintPlaceHolder");
         }
 
         public SessionInfo Session { get; set; }
 
         public override bool FormValidate()
         {
-            var privateKeyValue = this.TextBoxGetText(this.PrivateKey);
-            var privateKeyHintValue = this.TextBoxGetText(this.PrivateKeyHint);
-            var privateKeyConfValue = this.TextBoxGetText(this.PrivateKeyConfirm);
+            var privateKeyValue = UIUtils.TextBoxGetText(this, this.PrivateKey);
+            var privateKeyHintValue = UIUtils.TextBoxGetText(this, this.PrivateKeyHint);
+            var privateKeyConfValue = UIUtils.TextBoxGetText(this, this.PrivateKeyConfirm);
 
             // Compared before the hint checks, so a mismatched confirmation is reported first.
             // Equals is ordinal and case-sensitive.
@@ -92,7 +92,7 @@ namespace TaldaDor.SecureOutlook.Controls
                         if (response != null && response.StatusCode == HttpStatusCode.BadRequest)
                         {
                             var content = Utils.GetContent(response);
-                            var mc = ApiHelper.Deserialize<MessageContainer>(content);
+                            var mc = ApiHelper.Deserialize<Proxy.Dto.Response.ErrorResponse>(content);
                             // The message arrives HTML-encoded with <br> breaks, which a plain
                             // dialog would show literally.
                             var decoded = HttpUtility.HtmlDecode(mc.Message).Replace("<br>", string.Empty);
@@ -112,10 +112,10 @@ namespace TaldaDor.SecureOutlook.Controls
         public override void Reset()
         {
             // Reset the textboxes and set focus to `password` field
-            this.TextBoxSetText(this.PrivateKey, string.Empty, '*');
+            UIUtils.TextBoxSetText(this, this.PrivateKey, string.Empty, '*');
             // The confirmation field gets '\0' as its mask, unlike the key field which keeps '*'.
-            this.TextBoxShowPlaceHolder(this.PrivateKeyConfirm, "privateKeyConfirmPlaceHolder", '\0');
-            this.TextBoxShowPlaceHolder(this.PrivateKeyHint, "privateKeyHintPlaceHolder");
+            UIUtils.TextBoxShowPlaceHolder(this, this.PrivateKeyConfirm, "privateKeyConfirmPlaceHolder", '\0');
+            UIUtils.TextBoxShowPlaceHolder(this, this.PrivateKeyHint, "privateKeyHintPlaceHolder");
             this.PrivateKey.Focus();
         }
 
@@ -123,9 +123,9 @@ namespace TaldaDor.SecureOutlook.Controls
         {
             var data = new EmailOptionsFormData
             {
-                PrivateKey = this.TextBoxGetText(this.PrivateKey),
-                PrivateKeyConfirm = this.TextBoxGetText(this.PrivateKeyConfirm),
-                PrivateKeyHint = this.TextBoxGetText(this.PrivateKeyHint)
+                PrivateKey = UIUtils.TextBoxGetText(this, this.PrivateKey),
+                PrivateKeyConfirm = UIUtils.TextBoxGetText(this, this.PrivateKeyConfirm),
+                PrivateKeyHint = UIUtils.TextBoxGetText(this, this.PrivateKeyHint)
             };
 
             return data;

@@ -1,6 +1,4 @@
 using TaldaDor.Proxy;
-using TaldaDor.Proxy.Data;
-using TaldaDor.SecureOutlook.Constants;
 using TaldaDor.SecureOutlook.Dialogs;
 using TaldaDor.SecureOutlook.Exceptions;
 using NLog;

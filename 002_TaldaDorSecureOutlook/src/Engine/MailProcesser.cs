@@ -8,6 +8,7 @@ using TaldaDor.SecureOutlook.Exceptions;
 using TaldaDor.SecureOutlook.Managers;
 using TaldaDor.SecureOutlook.Workers;
 using Microsoft.Office.Interop.Outlook;
+using Exception = System.Exception;
 using Newtonsoft.Json;
 using NLog;
 using NLog.Fluent;
@@ -652,7 +653,7 @@ namespace TaldaDor.SecureOutlook.Engine
             {
                 processMailCustomization(mailItem);
             }
-            Marshal.ReleaseComObject(attachments);
+            Utils.ReleaseCOMObject(ref attachments);
 
             // Messaggio pronto per la trasmissione
             mailItem.Save();
@@ -835,7 +836,7 @@ namespace TaldaDor.SecureOutlook.Engine
 
                     // The attachment is released explicitly because the iteration creates one COM
                     // object per loop pass. This line is skipped if the upload throws.
-                    Marshal.ReleaseComObject(attachment);
+                    Utils.ReleaseCOMObject(attachment);
                 }
             }
             catch (Exception ex)

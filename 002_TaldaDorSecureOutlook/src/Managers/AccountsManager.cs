@@ -323,7 +323,7 @@ namespace TaldaDor.SecureOutlook.Managers
                 Utils.ReleaseCOMObject<Microsoft.Office.Interop.Outlook.Recipient>(ref currentUser);
                 // Each COM object is released inside the loop so that Outlook references are not
                 // held until garbage collection.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(account);
+                Utils.ReleaseCOMObject(account);
             }
 
             Utils.ReleaseCOMObject<Microsoft.Office.Interop.Outlook.NameSpace>(ref session);

@@ -83,7 +83,7 @@ namespace TaldaDor.SecureOutlook.Managers
 
             // When publicAccess is false the access type keeps its DecryptionRequest default.
             if (publicAccess)
-                request.AccessType = ShareAccessType.PUBLIC;
+                request.AccessType = ShareAccessType.NoLogin;
 
 
             MessageDecrypter decrypter = new MessageDecrypter( this._messagesCache, request);

@@ -1,7 +1,5 @@
 using System.ComponentModel;
 using TaldaDor.SecureOutlook.Workers;
-using TaldaDor.SecureOutlook.Utils;
-using TaldaDor.SecureOutlook.Domain.Services;
 using TaldaDor.SecureOutlook.Controls;
 using TaldaDor.SecureOutlook.Managers;
 

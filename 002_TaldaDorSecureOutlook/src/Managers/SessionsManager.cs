@@ -1,7 +1,7 @@
 using TaldaDor.Proxy;
 using TaldaDor.Proxy.Dto.Response;
 using TaldaDor.SecureOutlook.Domain;
-using TaldaDor.SecureOutlook.SQLiteDomain;
+using Template = TaldaDor.SecureOutlook.Domain.Template;
 using NLog;
 using System;
 using System.Collections.Generic;
@@ -362,7 +362,7 @@ namespace TaldaDor.SecureOutlook.Managers
             try
             {
                 DalvovioRestApiProxy proxy = getApiProxy(session.Token);
-                string token = proxy.VerifyToken();
+                AccountData token = proxy.VerifyToken();
                 if (token == null)
                 {
                     // Only a token the server rejects removes the session; a network error returns

@@ -7,6 +7,7 @@ using Microsoft.Office.Interop.Outlook;
 using TaldaDor.Proxy.Dto.Commons;
 using TaldaDor.Proxy.Dto.Response;
 using TaldaDor.SecureOutlook.Domain;
+using Template = TaldaDor.SecureOutlook.Domain.Template;
 
 namespace NLog
 {

@@ -1,5 +1,3 @@
-using TaldaDor.SecureOutlook.Data.Client;
-using TaldaDor.SecureOutlook.Utils;
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;

@@ -1,0 +1,252 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Office.Interop.Outlook;
+using Microsoft.Office.Stub;
+using Microsoft.Office.Tools.Outlook;
+using Microsoft.Win32;
+using TaldaDor.Proxy;
+using TaldaDor.Proxy.Dto.Request;
+using TaldaDor.SecureOutlook;
+using Xunit;
+
+namespace TaldaDor.Tests
+{
+    /// <summary>
+    /// Composer, readers, ribbons and ThisAddIn's handling of new inspectors, driven from the host's ribbons on the
+    /// host and service stand-ins (needs a display: xvfb-run).
+    /// </summary>
+    [Collection("service")]
+    public class RegionTests
+    {
+        const string SettingsKey = @"Software\TaldaDor\Outlook Encryptor";
+        readonly ServiceFixture _service;
+        readonly ApplicationClass _host;
+
+        public RegionTests(ServiceFixture service)
+        {
+            _service = service;
+            // The encrypted reader's WebBrowser runs on the browser engine stand-in (stubs/WebBrowser).
+            Environment.SetEnvironmentVariable("MONO_BROWSER_ENGINE", "webkit");
+            _host = AddInHost.Start(service);
+            signIn(AddInHost.Alice, "Alice2024!");
+            signIn(AddInHost.Bob, "Bob2024!");
+        }
+
+        void signIn(string user, string password)
+        {
+            var proxy = new DalvovioRestApiProxy(_service.BaseAddress, ThisAddIn.WebApiKey);
+            string token;
+            try
+            {
+                token = proxy.Login(new LoginRequest { Username = user, Password = password }).Token;
+            }
+            catch (WebException)
+            {
+                token = proxy.Login(new LoginRequest { Username = user, Password = password, OneTimePassword = _service.Server.LastOneTimeCode(user) }).Token;
+            }
+            ThisAddIn.SessionsManager.CreateSessionFromAccount(new AccountAssociation { EMailAccount = user, Token = token });
+        }
+
+        static void waitFor(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(20);
+            while (!done() && DateTime.Now < end)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            Assert.True(done());
+        }
+
+        MAPIFolder folder(string account, OlDefaultFolders kind)
+        {
+            return _host.Session.Accounts.Cast<AccountObject>().Single(a => a.SmtpAddress == account).Store.GetDefaultFolder(kind);
+        }
+
+        IFormRegion region(InspectorWindow inspector, string typeName)
+        {
+            return inspector.FormRegionsOf(_host.AddIns.First().AddIn).Single(r => r.GetType().Name == typeName);
+        }
+
+        static T member<T>(object region, string name)
+        {
+            return (T)region.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(region);
+        }
+
+        InspectorWindow compose(string account, string to, string subject, string body)
+        {
+            _host.Explorer.SelectFolder(folder(account, OlDefaultFolders.olFolderInbox));
+            Assert.True(_host.Explorer.Ribbon.ClickControl("mainCompose"));
+            var inspector = (InspectorWindow)_host.ActiveInspector();
+            region(inspector, "FormComposer");
+            inspector.Item.To = to;
+            inspector.Item.Subject = subject;
+            inspector.Item.HTMLBody = body;
+            // The composer starts from the last used settings; every test starts from "login required".
+            inspector.Ribbon.SelectItem("composeAccessType", 0);
+            return inspector;
+        }
+
+        /// <summary>Sends from the composer's ribbon without the send-time options dialog.</summary>
+        void send(InspectorWindow composer)
+        {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SettingsKey))
+            {
+                key.SetValue("interactiveSendMode", "0");
+                try
+                {
+                    Assert.False(composer.Ribbon.ExecuteCommand("SendDefault"));
+                }
+                finally
+                {
+                    key.DeleteValue("interactiveSendMode", false);
+                }
+            }
+        }
+
+        /// <summary>Runs act and returns the mail it brings into the account's inbox.</summary>
+        MailItemObject arrival(string account, Action act)
+        {
+            MAPIFolder inbox = folder(account, OlDefaultFolders.olFolderInbox);
+            int before = inbox.Items.Count;
+            act();
+            waitFor(() => inbox.Items.Count > before);
+            return inbox.Items.Cast<MailItemObject>().Last();
+        }
+
+        /// <summary>Opens a received protected mail and waits for the encrypted reader to finish decrypting.</summary>
+        InspectorWindow read(MailItemObject mail, out IFormRegion reader)
+        {
+            mail.Display(false);
+            var inspector = (InspectorWindow)_host.ActiveInspector();
+            reader = region(inspector, "FormReaderEncryptedEmail");
+            IFormRegion shown = reader;
+            waitFor(() => member<bool>(shown, "_decryptCompleted") && !member<Control>(shown, "labelStatus").Text.Contains("decrypting"));
+            return inspector;
+        }
+
+        static long messageId(MailItemObject mail)
+        {
+            long id;
+            Assert.NotNull(Utils.extractMailAccessFromBody(mail.HTMLBody, out id));
+            return id;
+        }
+
+        /// <summary>Runs run() and hands each form that opens meanwhile, modal ones included, to onDialog.</summary>
+        static void withDialogs(Action run, Action<Form> onDialog)
+        {
+            var seen = new HashSet<Form>(System.Windows.Forms.Application.OpenForms.Cast<Form>());
+            using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList())
+                        if (form.Visible && seen.Add(form))
+                            onDialog(form);
+                };
+                timer.Start();
+                run();
+            }
+        }
+
+        static void click(Control parent, string button)
+        {
+            ((Button)parent.Controls.Find(button, true).Single()).PerformClick();
+        }
+
+        [Fact]
+        public void EncryptedMailComposedAndSentArrivesInTheOtherInboxReadsBackDecryptedAndItsReplyCarriesItsId()
+        {
+            InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Bob, "Quarterly figures", "<html><body>The numbers are fine.</body></html>");
+            MailItemObject mail = arrival(AddInHost.Bob, () => send(composer));
+            Assert.DoesNotContain("The numbers are fine.", mail.HTMLBody);
+            Assert.Equal("PRIVATE", Utils.extractMailAccessFromBody(mail.HTMLBody));
+            Assert.Empty(folder(AddInHost.Alice, OlDefaultFolders.olFolderDrafts).Items.Cast<object>());
+
+            IFormRegion reader;
+            InspectorWindow readerWindow = read(mail, out reader);
+            Assert.Equal("Quarterly figures", member<Control>(reader, "lblSubjectValue").Text);
+            Assert.Contains("The numbers are fine.", member<WebBrowser>(reader, "message").DocumentText);
+            Assert.Equal("TaldaDor encrypted e-mail", member<Control>(reader, "labelStatus").Text);
+
+            Assert.False(readerWindow.Ribbon.ExecuteCommand("Reply"));
+            var reply = (InspectorWindow)_host.ActiveInspector();
+            region(reply, "FormComposer");
+            Assert.Equal(AddInHost.Alice, reply.Item.To);
+            Assert.Contains("The numbers are fine.", reply.Item.HTMLBody);
+            reply.Ribbon.SelectItem("composeAccessType", 0);
+            MailItemObject answer = arrival(AddInHost.Alice, () => send(reply));
+            var proxy = ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice).CreateProxy();
+            Assert.Equal(messageId(mail), proxy.GetMessageInfo(messageId(answer)).ReplyFrom);
+        }
+        [Fact]
+        public void PublicMessageReadsWithThePublicTokenWhilePrivateOnesNeedAValidSession()
+        {
+            InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Bob, "Public notice", "<html><body>Readable without sign-in</body></html>");
+            composer.Ribbon.SelectItem("composeAccessType", 3);
+            MailItemObject publicMail = arrival(AddInHost.Bob, () => send(composer));
+            InspectorWindow privateComposer = compose(AddInHost.Alice, AddInHost.Bob, "Private notice", "<html><body>Only with a session</body></html>");
+            MailItemObject privateMail = arrival(AddInHost.Bob, () => send(privateComposer));
+            Assert.Equal("PUBLIC", Utils.extractMailAccessFromBody(publicMail.HTMLBody));
+            Assert.Equal("PRIVATE", Utils.extractMailAccessFromBody(privateMail.HTMLBody));
+
+            ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Bob).CreateProxy().Logout();
+
+            IFormRegion reader;
+            read(publicMail, out reader);
+            Assert.Equal("Public notice", member<Control>(reader, "lblSubjectValue").Text);
+            Assert.Contains("Readable without sign-in", member<WebBrowser>(reader, "message").DocumentText);
+            read(privateMail, out reader);
+            Assert.Equal("TaldaDor e-mail with errors - click for details", member<Control>(reader, "labelStatus").Text);
+            Assert.DoesNotContain("Only with a session", member<WebBrowser>(reader, "message").DocumentText);
+        }
+
+        [Fact]
+        public void FailedSendLeavesTheWarningMailAndTheErrorListOnTheReopenedDraft()
+        {
+            InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Bob, "Budget", "<html><body>Numbers</body></html>");
+            // The service refuses the sender's token once the user has confirmed the send-time options.
+            MailItemObject warning = arrival(AddInHost.Alice, () => withDialogs(() => Assert.False(composer.Ribbon.ExecuteCommand("SendDefault")), form =>
+            {
+                if (form.GetType().Name == "MessageSecurityOptionsDialog")
+                {
+                    ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice).CreateProxy().Logout();
+                    click(form, "btnConfirm");
+                }
+            }));
+            Assert.Contains("could not be sent", warning.Subject);
+            Assert.Contains("Budget", warning.HTMLBody);
+
+            MailItemObject draft = folder(AddInHost.Alice, OlDefaultFolders.olFolderDrafts).Items.Cast<MailItemObject>().Single(m => m.Subject == "Budget");
+            withDialogs(() => draft.Display(false), form => click(form, "btnConfirm"));
+            IFormRegion reopened = region((InspectorWindow)_host.ActiveInspector(), "FormComposer");
+            Assert.Equal("TaldaDor e-mail with errors - click for details", member<Microsoft.Vbe.Interop.Forms.Label>(reopened, "labelStatus").Caption);
+            Assert.Equal("ACCESS", member<List<MessageError>>(reopened, "_errors").Single().Code);
+        }
+
+        [Fact]
+        public void StoredFileChosenInTheFileSelectorTravelsWithTheMessage()
+        {
+            InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Bob, "Report", "<html><body>See the file</body></html>");
+            withDialogs(() => Assert.True(composer.Ribbon.ClickControl("composeAddResource")), form =>
+            {
+                var grid = (DataGridView)form.Controls.Find("fileListView", true).Single();
+                grid.ClearSelection();
+                grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["NameColumn"].Value == "report.pdf").Selected = true;
+                click(form, "btnOk");
+            });
+            IFormRegion composerRegion = region(composer, "FormComposer");
+            Assert.Equal("5001", member<List<TaldaDor.Proxy.Dto.Commons.ObjectReference>>(composerRegion, "_resources").Single().id);
+            MailItemObject mail = arrival(AddInHost.Bob, () => send(composer));
+
+            IFormRegion reader;
+            read(mail, out reader);
+            Assert.Equal(5001, member<TaldaDor.Proxy.Dto.Response.ReceivedMessage>(reader, "_decryptedMessage").Attachments.Single().Id);
+        }
+    }
+}

@@ -1,0 +1,233 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using TaldaDor.SecureOutlook;
+using TaldaDor.SecureOutlook.Controls;
+using Xunit;
+
+namespace TaldaDor.Tests
+{
+    /// <summary>
+    /// Sign-in and sign-out of the default mailbox (alice) through ThisAddIn and its login dialog, driven as a user
+    /// would (needs a display: xvfb-run).
+    /// </summary>
+    [Collection("service")]
+    public class SignInTests : IDisposable
+    {
+        readonly ServiceFixture _service;
+        readonly List<string> _messages = new List<string>();
+        readonly System.Windows.Forms.Timer _messageCloser = new System.Windows.Forms.Timer { Interval = 50 };
+
+        public SignInTests(ServiceFixture service)
+        {
+            _service = service;
+            AddInHost.Start(service);
+            // Message boxes are modal: read and closed as they show up.
+            _messageCloser.Tick += (s, e) =>
+            {
+                foreach (MessageCommonDialog dialog in Application.OpenForms.OfType<MessageCommonDialog>().Where(f => f.Visible).ToList())
+                {
+                    _messages.Add(dialog.DialogContent);
+                    dialog.Close();
+                }
+            };
+            _messageCloser.Start();
+        }
+
+        public void Dispose()
+        {
+            _messageCloser.Dispose();
+            foreach (LoginDialog dialog in Application.OpenForms.OfType<LoginDialog>().ToList())
+                dialog.Close();
+            ThisAddIn.SessionsManager.CloseSession(AddInHost.Alice);
+            ThisAddIn.Logout();
+        }
+
+        static bool pump(Func<bool> done)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!done() && watch.ElapsedMilliseconds < 20000)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            return done();
+        }
+
+        static LoginDialog openDialog()
+        {
+            ThisAddIn.Login();
+            return Application.OpenForms.OfType<LoginDialog>().Single();
+        }
+
+        static LoginPanelsContainer panels(LoginDialog dialog)
+        {
+            return dialog.Controls.OfType<LoginPanelsContainer>().Single();
+        }
+
+        static void type(Control view, string name, string text)
+        {
+            UIUtils.TextBoxSetText(view, (TextBox)view.Controls.Find(name, true).Single(), text);
+        }
+
+        /// <summary>Types user name and password into the sign-in view and confirms.</summary>
+        static LoginPanelsContainer signIn(LoginDialog dialog, string user, string password)
+        {
+            LoginPanelsContainer container = panels(dialog);
+            Assert.Equal(LoginViewType.NormalLogin, container.CurrentLoginView);
+            type(container.CurrentLoginControl, "Email", user);
+            type(container.CurrentLoginControl, "Password", password);
+            container.ConfirmButton.PerformClick();
+            return container;
+        }
+
+        static AccountAssociation stored()
+        {
+            SqlLiteDataAccess storage = new SqlLiteDataAccess(Path.Combine(AddInHost.BasePath, "outlook.db"));
+            try
+            {
+                return storage.GetAccountAssociation(AddInHost.Alice);
+            }
+            finally
+            {
+                storage.Destroy();
+            }
+        }
+
+        /// <summary>A new base folder with a copy of the storage, for a start that leaves this one alone.</summary>
+        static string copyOfStorage()
+        {
+            string basePath = Path.Combine(Path.GetTempPath(), "taldador-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(basePath);
+            File.Copy(Path.Combine(AddInHost.BasePath, "outlook.db"), Path.Combine(basePath, "outlook.db"));
+            return basePath;
+        }
+
+        [Fact]
+        public void SignInCreatesTheSessionAndTheStoredAssociationThatTheNextStartRestores()
+        {
+            LoginDialog dialog = openDialog();
+            signIn(dialog, AddInHost.Alice, "Alice2024!");
+
+            Assert.True(pump(() => dialog.IsDisposed));
+            SessionInfo session = ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice);
+            Assert.Equal(AddInHost.Alice, session.DalvovioAccount);
+            AccountAssociation association = stored();
+            Assert.Equal(AddInHost.Alice, association.TaldaDorAccount);
+            Assert.Equal(session.Token, association.Token);
+            Assert.False(ThisAddIn.IsLoginDialogVisible());
+
+            AppDomain next = AppDomain.CreateDomain("next start", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
+            try
+            {
+                NextStart start = (NextStart)next.CreateInstanceAndUnwrap(typeof(NextStart).Assembly.FullName, typeof(NextStart).FullName);
+                Assert.Equal(session.Token, start.RestoredToken(_service.BaseAddress, copyOfStorage()));
+            }
+            finally
+            {
+                AppDomain.Unload(next);
+            }
+        }
+
+        [Fact]
+        public void OneTimeCodeIsAskedAndAWrongOneRefused()
+        {
+            LoginDialog dialog = openDialog();
+            LoginPanelsContainer container = signIn(dialog, AddInHost.Bob, "Bob2024!");
+            Assert.True(pump(() => container.CurrentLoginView == LoginViewType.StrongAuth && container.Enabled));
+            Assert.NotNull(_service.Server.LastOneTimeCode(AddInHost.Bob));
+
+            type(container.CurrentLoginControl, "ThoLevelCode", "000000");
+            container.ConfirmButton.PerformClick();
+            Assert.True(pump(() => _messages.Count > 0 && container.Enabled));
+            Assert.Equal(UIUtils.GetLocalizedLabel("error_strong_auth_failed"), _messages.Single());
+            Assert.Null(ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice));
+
+            type(container.CurrentLoginControl, "ThoLevelCode", _service.Server.LastOneTimeCode(AddInHost.Bob));
+            container.ConfirmButton.PerformClick();
+            Assert.True(pump(() => dialog.IsDisposed));
+            Assert.Equal(AddInHost.Bob, ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice).DalvovioAccount);
+        }
+
+        [Fact]
+        public void ForcedPasswordChangeSignsInWithTheNewPassword()
+        {
+            LoginDialog dialog = openDialog();
+            LoginPanelsContainer container = signIn(dialog, "dave@example.com", "Dave2024!");
+            Assert.True(pump(() => container.CurrentLoginView == LoginViewType.ChangePassword && container.Enabled));
+
+            type(container.CurrentLoginControl, "newPassword", "Dave2025!");
+            type(container.CurrentLoginControl, "passwordConfirm", "Dave2025!");
+            container.ConfirmButton.PerformClick();
+            Assert.True(pump(() => dialog.IsDisposed));
+            Assert.Equal("dave@example.com", ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice).DalvovioAccount);
+            Assert.NotNull(new TaldaDor.Proxy.DalvovioRestApiProxy(_service.BaseAddress, ThisAddIn.WebApiKey)
+                .Login(new TaldaDor.Proxy.Dto.Request.LoginRequest { Username = "dave@example.com", Password = "Dave2025!" }).Token);
+        }
+
+        [Fact]
+        public void LicenceRefusalIsShownAndLeavesNoSession()
+        {
+            LoginDialog dialog = openDialog();
+            LoginPanelsContainer container = signIn(dialog, "carol@example.com", "Carol2024!");
+
+            Assert.True(pump(() => _messages.Count > 0 && container.Enabled));
+            Assert.Equal(UIUtils.GetLocalizedLabel("error_license_required"), _messages.Single());
+            Assert.Null(ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice));
+            Assert.Null(stored()?.Token);
+            Assert.False(dialog.IsDisposed);
+        }
+
+        [Fact]
+        public void SignOutClearsSessionAndTokenButNotAWindowsSignIn()
+        {
+            LoginDialog dialog = openDialog();
+            signIn(dialog, AddInHost.Alice, "Alice2024!");
+            Assert.True(pump(() => dialog.IsDisposed));
+
+            // Signed in, the dialog opens on the sign-out view.
+            dialog = openDialog();
+            LoginPanelsContainer container = panels(dialog);
+            Assert.Equal(LoginViewType.Logout, container.CurrentLoginView);
+            container.ConfirmButton.PerformClick();
+            Assert.True(pump(() => dialog.IsDisposed));
+            Assert.Null(ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice));
+            Assert.Null(stored().Token);
+            Assert.False(ThisAddIn.AccountsManager.GetAccount(AddInHost.Alice).Active);
+
+            ThisAddIn.SessionsManager.CreateSessionWithKerberosAuthentication(ThisAddIn.AccountsManager.GetAccount(AddInHost.Alice));
+            ThisAddIn.Logout();
+            Assert.NotNull(ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice));
+        }
+    }
+
+    /// <summary>
+    /// The add-in started again, in its own application domain, on (a copy of) the storage of the first start.
+    /// </summary>
+    public class NextStart : MarshalByRefObject
+    {
+        public string RestoredToken(string url, string basePath)
+        {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\TaldaDor\Outlook Encryptor"))
+            {
+                object startupLogin = key.GetValue("StartupLogin");
+                key.SetValue("Url", url);
+                key.SetValue("StartupLogin", "0");
+                key.SetValue("extensionBasePath", basePath);
+                new Microsoft.Office.Interop.Outlook.ApplicationClass(AddInHost.Alice, AddInHost.Bob).LoadAddIn(typeof(ThisAddIn));
+                key.DeleteValue("extensionBasePath", false);
+                if (startupLogin != null)
+                    key.SetValue("StartupLogin", startupLogin);
+                else
+                    key.DeleteValue("StartupLogin", false);
+            }
+            ThisAddIn.WaitInitialization();
+            return ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice)?.Token;
+        }
+    }
+}
