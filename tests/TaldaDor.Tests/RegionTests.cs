@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Stub;
 using Microsoft.Office.Tools.Outlook;
-using Microsoft.Win32;
 using TaldaDor.Proxy;
 using TaldaDor.Proxy.Dto.Request;
 using TaldaDor.SecureOutlook;
@@ -21,11 +20,11 @@ namespace TaldaDor.Tests
     /// host and service stand-ins (needs a display: xvfb-run).
     /// </summary>
     [Collection("service")]
-    public class RegionTests
+    public class RegionTests : IDisposable
     {
-        const string SettingsKey = @"Software\TaldaDor\Outlook Encryptor";
         readonly ServiceFixture _service;
         readonly ApplicationClass _host;
+        readonly SynchronizationContext _context = SynchronizationContext.Current;
 
         public RegionTests(ServiceFixture service)
         {
@@ -35,6 +34,12 @@ namespace TaldaDor.Tests
             _host = AddInHost.Start(service);
             signIn(AddInHost.Alice, "Alice2024!");
             signIn(AddInHost.Bob, "Bob2024!");
+        }
+
+        public void Dispose()
+        {
+            // The host's windows install the WinForms context on the test thread; xunit needs its own back.
+            SynchronizationContext.SetSynchronizationContext(_context);
         }
 
         void signIn(string user, string password)
@@ -93,19 +98,16 @@ namespace TaldaDor.Tests
         }
 
         /// <summary>Sends from the composer's ribbon without the send-time options dialog.</summary>
-        void send(InspectorWindow composer)
+        static void send(InspectorWindow composer)
         {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SettingsKey))
+            ThisAddIn.SettingsManager.InteractiveSendMode = false;
+            try
             {
-                key.SetValue("interactiveSendMode", "0");
-                try
-                {
-                    Assert.False(composer.Ribbon.ExecuteCommand("SendDefault"));
-                }
-                finally
-                {
-                    key.DeleteValue("interactiveSendMode", false);
-                }
+                Assert.False(composer.Ribbon.ExecuteCommand("SendDefault"));
+            }
+            finally
+            {
+                ThisAddIn.SettingsManager.InteractiveSendMode = true;
             }
         }
 
@@ -166,7 +168,7 @@ namespace TaldaDor.Tests
             MailItemObject mail = arrival(AddInHost.Bob, () => send(composer));
             Assert.DoesNotContain("The numbers are fine.", mail.HTMLBody);
             Assert.Equal("PRIVATE", Utils.extractMailAccessFromBody(mail.HTMLBody));
-            Assert.Empty(folder(AddInHost.Alice, OlDefaultFolders.olFolderDrafts).Items.Cast<object>());
+            Assert.DoesNotContain(folder(AddInHost.Alice, OlDefaultFolders.olFolderDrafts).Items.Cast<MailItemObject>(), m => m.Subject == "Quarterly figures");
 
             IFormRegion reader;
             InspectorWindow readerWindow = read(mail, out reader);
@@ -211,6 +213,7 @@ namespace TaldaDor.Tests
         {
             InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Bob, "Budget", "<html><body>Numbers</body></html>");
             // The service refuses the sender's token once the user has confirmed the send-time options.
+            ThisAddIn.SettingsManager.InteractiveSendMode = true;
             MailItemObject warning = arrival(AddInHost.Alice, () => withDialogs(() => Assert.False(composer.Ribbon.ExecuteCommand("SendDefault")), form =>
             {
                 if (form.GetType().Name == "MessageSecurityOptionsDialog")

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -86,16 +87,26 @@ namespace TaldaDor.Tests
             return container;
         }
 
+        /// <summary>Alice's stored association, read on a connection of its own that is closed at once.</summary>
         static AccountAssociation stored()
         {
-            SqlLiteDataAccess storage = new SqlLiteDataAccess(Path.Combine(AddInHost.BasePath, "outlook.db"));
-            try
+            using (var connection = new SQLiteConnection($"DataSource=\"{Path.Combine(AddInHost.BasePath, "outlook.db")}\";"))
             {
-                return storage.GetAccountAssociation(AddInHost.Alice);
-            }
-            finally
-            {
-                storage.Destroy();
+                connection.Open();
+                using (var command = new SQLiteCommand("SELECT DalvovioAccount, Token FROM AccountAssociation WHERE EMailAccount=@mail", connection))
+                {
+                    command.Parameters.AddWithValue("@mail", AddInHost.Alice);
+                    using (SQLiteDataReader reader = command.ExecuteReader())
+                    {
+                        if (!reader.Read())
+                            return null;
+                        return new AccountAssociation
+                        {
+                            TaldaDorAccount = reader["DalvovioAccount"] as string,
+                            Token = reader["Token"] is string token ? TokenProtection.Unprotect(token) : null
+                        };
+                    }
+                }
             }
         }
 

@@ -303,7 +303,7 @@ namespace TaldaDor.SecureOutlook.Ribbons
             // The toggle is deferred to the dispatcher so the ribbon callback returns before the
             // composer changes state; the ribbon is invalidated now and again once the toggle has
             // run.
-            Dispatcher.CurrentDispatcher.BeginInvoke(new Action(delegate ()
+            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(delegate ()
             {
                 FormComposer composer = getFormComposer();
                 if (composer != null)
