@@ -11,6 +11,7 @@ using Microsoft.Office.Tools.Outlook;
 using TaldaDor.Proxy;
 using TaldaDor.Proxy.Dto.Request;
 using TaldaDor.SecureOutlook;
+using TaldaDor.SecureOutlook.Controls;
 using Xunit;
 
 namespace TaldaDor.Tests
@@ -57,9 +58,9 @@ namespace TaldaDor.Tests
             ThisAddIn.SessionsManager.CreateSessionFromAccount(new AccountAssociation { EMailAccount = user, Token = token });
         }
 
-        static void waitFor(Func<bool> done)
+        static void waitFor(Func<bool> done, int seconds = 20)
         {
-            DateTime end = DateTime.Now.AddSeconds(20);
+            DateTime end = DateTime.Now.AddSeconds(seconds);
             while (!done() && DateTime.Now < end)
             {
                 System.Windows.Forms.Application.DoEvents();
@@ -161,6 +162,16 @@ namespace TaldaDor.Tests
             ((Button)parent.Controls.Find(button, true).Single()).PerformClick();
         }
 
+        static T find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        static IEnumerable<Control> tree(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(tree(c)));
+        }
+
         [Fact]
         public void EncryptedMailComposedAndSentArrivesInTheOtherInboxReadsBackDecryptedAndItsReplyCarriesItsId()
         {
@@ -250,6 +261,79 @@ namespace TaldaDor.Tests
             IFormRegion reader;
             read(mail, out reader);
             Assert.Equal(5001, member<TaldaDor.Proxy.Dto.Response.ReceivedMessage>(reader, "_decryptedMessage").Attachments.Single().Id);
+        }
+
+        [Fact]
+        public void MessageWithAPersonalKeyReadsBackOnceTheKeyIsTypedAtThePrompt()
+        {
+            InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Bob, "Salaries", "<html><body>Only with the key</body></html>");
+            withDialogs(() => Assert.True(composer.Ribbon.ClickControl("composePersonalKey")), form =>
+            {
+                UIUtils.TextBoxSetText(form, find<TextBox>(form, "PrivateKey"), "Key12345");
+                UIUtils.TextBoxSetText(form, find<TextBox>(form, "PrivateKeyConfirm"), "Key12345");
+                UIUtils.TextBoxSetText(form, find<TextBox>(form, "PrivateKeyHint"), "my hint");
+                click(form, "btnConfirm");
+            });
+            Assert.True(composer.Ribbon.IsPressed("composePersonalKey"));
+            MailItemObject mail = arrival(AddInHost.Bob, () => send(composer));
+
+            // The reader asks on a worker thread; a wrong key asks again.
+            var typed = new Queue<string>(new[] { "Wrong1234", "Key12345" });
+            var hints = new List<string>();
+            IFormRegion reader = null;
+            withDialogs(() => { IFormRegion shown; read(mail, out shown); reader = shown; }, form => form.BeginInvoke((Action)(() =>
+            {
+                hints.Add(find<Label>(form, "lblHint").Text);
+                find<TextBox>(form, "txtPersonalKey").Text = typed.Dequeue();
+                click(form, "btnConfirm");
+            })));
+            Assert.Equal(new[] { "Hint: my hint", "Hint: my hint" }, hints);
+            Assert.Equal("Salaries", member<Control>(reader, "lblSubjectValue").Text);
+            Assert.Contains("Only with the key", member<WebBrowser>(reader, "message").DocumentText);
+        }
+
+        [Fact]
+        public void ExpiredMessageIsHiddenInTheReader()
+        {
+            InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Bob, "Flash offer", "<html><body>Gone in a minute</body></html>");
+            withDialogs(() => Assert.True(composer.Ribbon.ClickControl("composeTemplate")), form => form.BeginInvoke((Action)(() =>
+            {
+                if (form is MessageSecurityOptionsDialog)
+                {
+                    click(form, "btnTemplateOptions");
+                    click(form, "btnConfirm");
+                    return;
+                }
+                typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(find<Label>(form, "lblShowAllOptions"), new object[] { EventArgs.Empty });
+                var expiry = tree(form).OfType<TemplateOptionControl>().Single(r => r.TemplateOption.Id == "expiry");
+                expiry.Selected = true;
+                expiry.ShowCustomProperties();
+                find<RadioButton>(expiry, "rdoPeriod").Checked = true;
+                find<TextBox>(expiry, "txtPeriodValue").Text = "1";
+                find<ComboBox>(expiry, "cmbPeriodType").SelectedIndex = 0;
+                click(form, "btnConfirm");
+            })));
+            composer.Ribbon.SelectItem("composeAccessType", 0);
+            // The one-minute template must not become the next composers' last used settings.
+            bool useLast = ThisAddIn.SettingsManager.UseLastMessageSettings;
+            ThisAddIn.SettingsManager.UseLastMessageSettings = false;
+            MailItemObject mail;
+            try
+            {
+                mail = arrival(AddInHost.Bob, () => send(composer));
+            }
+            finally
+            {
+                ThisAddIn.SettingsManager.UseLastMessageSettings = useLast;
+            }
+
+            IFormRegion reader;
+            read(mail, out reader);
+            Assert.Contains("Gone in a minute", member<WebBrowser>(reader, "message").DocumentText);
+            waitFor(() => member<Control>(reader, "labelStatus").Text == "TaldaDor encrypted e-mail - expired", 90);
+            Assert.DoesNotContain("Gone in a minute", member<WebBrowser>(reader, "message").DocumentText);
+            Assert.Equal("ACCESS", member<List<MessageError>>(reader, "_errorMessages").Single().Code);
         }
     }
 }

@@ -590,6 +590,7 @@ namespace TaldaDor.SecureOutlook.Ribbons
                     composerMailItem.Display(false);
 
                     ThisAddIn.Ribbon.Invalidate();
+                    cancel = true;
                 }
                 else
                 {
