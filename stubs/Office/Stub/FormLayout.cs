@@ -136,10 +136,11 @@ namespace Microsoft.Office.Stub
             bool loading = true;
             box.Text = read() ?? string.Empty;
             loading = false;
-            control.BeforeChange = () => { if (!loading && compose) write(box.Text); };
+            bool writing = false;
+            control.BeforeChange = () => { if (!loading && compose) { writing = true; write(box.Text); writing = false; } };
             Action<string> changed = p =>
             {
-                if (p != property) return;
+                if (p != property || writing) return;
                 MethodInvoker update = () => { var text = read() ?? string.Empty; if (box.Text != text) { loading = true; box.Text = text; loading = false; } };
                 if (box.IsHandleCreated && box.InvokeRequired) box.BeginInvoke(update); else update();
             };
