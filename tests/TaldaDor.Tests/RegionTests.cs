@@ -237,6 +237,9 @@ namespace TaldaDor.Tests
             Assert.Contains("Budget", warning.HTMLBody);
 
             MailItemObject draft = folder(AddInHost.Alice, OlDefaultFolders.olFolderDrafts).Items.Cast<MailItemObject>().Single(m => m.Subject == "Budget");
+            // The worker stores the failure once the warning mail has gone.
+            string queueId = Utils.GetMailPropertyValue(draft, "DRAFTGUID");
+            waitFor(() => ThisAddIn.SubmissionsManager.GetLastSubmissionByMailEntryId(queueId).Status == "ERROR");
             withDialogs(() => draft.Display(false), form => click(form, "btnConfirm"));
             IFormRegion reopened = region((InspectorWindow)_host.ActiveInspector(), "FormComposer");
             Assert.Equal("TaldaDor e-mail with errors - click for details", member<Microsoft.Vbe.Interop.Forms.Label>(reopened, "labelStatus").Caption);
