@@ -594,6 +594,7 @@ namespace TaldaDor.SecureOutlook
                 // _currentSession is set afterwards.
                 if (_currentSession == null || !_currentSession.Check())
                 {
+                    updateAccount(userAddress);
                     requestLogin();
                 }
                 return hasSession();
@@ -1147,6 +1148,8 @@ namespace TaldaDor.SecureOutlook
 
             // A new request is built on every send and replaces any earlier one, including an
             // ERROR one that was loaded.
+            if (_submissionRequest != null && _submissionRequest.Status == "ERROR")
+                ThisAddIn.SubmissionsManager.RemoveSubmissionRequest(_submissionRequest.Id);
             _submissionRequest = new SubmissionMailRequest();
             _submissionRequest.MailId = Utils.GetMailPropertyValue(_mailItem, "DRAFTGUID");
             if (_encryptedEmail)
@@ -1437,6 +1440,7 @@ namespace TaldaDor.SecureOutlook
                     }
 
                     showEncryptedMailStatus();
+                    ThisAddIn.Ribbon.Invalidate();
                     return DialogResult.OK;
                 }
                 return DialogResult.Cancel;

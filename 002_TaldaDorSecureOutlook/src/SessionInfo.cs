@@ -55,13 +55,13 @@ namespace TaldaDor.SecureOutlook
         }
 
         /// <summary>
-        /// True while the server accepts the token; data taken from the cache is refreshed first.
+        /// True while the server accepts the token (a session it rejects is dropped); data taken from the cache is refreshed first.
         /// </summary>
         public bool Check()
         {
             try
             {
-                if (!IsAuthenticated || CreateProxy().VerifyToken() == null)
+                if (!ThisAddIn.SessionsManager.CheckSession(EmailAccount))
                     return false;
                 if (RequireValidation)
                     ThisAddIn.SessionsManager.ValidateSession(EmailAccount);

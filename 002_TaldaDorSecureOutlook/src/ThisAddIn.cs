@@ -252,12 +252,13 @@ namespace TaldaDor.SecureOutlook
         }
 
         /// <summary>
-        /// Windows sign-in of the default account when the setting asks for it, then the login dialog
-        /// when the setting asks for it and the default account is still without a session.
+        /// Windows sign-in of the default account when the setting asks for it (it takes the place of a
+        /// restored session), then the login dialog when the setting asks for it and the default account
+        /// is still without a session.
         /// </summary>
         private static void startupLogin()
         {
-            if (SettingsManager.KerberosAuthentication != Constants.KERBEROS_AUTH_INACTIVE && SessionsManager.GetSession(DefaultAccount) == null)
+            if (SettingsManager.KerberosAuthentication != Constants.KERBEROS_AUTH_INACTIVE)
             {
                 try
                 {

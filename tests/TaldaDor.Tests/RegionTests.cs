@@ -201,7 +201,13 @@ namespace TaldaDor.Tests
         public void PublicMessageReadsWithThePublicTokenWhilePrivateOnesNeedAValidSession()
         {
             InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Bob, "Public notice", "<html><body>Readable without sign-in</body></html>");
-            composer.Ribbon.SelectItem("composeAccessType", 3);
+            withDialogs(() => Assert.True(composer.Ribbon.ClickControl("composeTemplate")), form => form.BeginInvoke((Action)(() =>
+            {
+                ((MessageSecurityOptionsDialog)form).CurrentAccessLevel = TaldaDor.Proxy.Dto.Enums.ShareAccessType.NoLogin;
+                click(form, "btnConfirm");
+            })));
+            // The ribbon's drop-down shows the level chosen in the options dialog.
+            Assert.Equal("No login", tree(composer.Ribbon).OfType<ComboBox>().Single(c => c.Items.Contains("No login")).Text);
             MailItemObject publicMail = arrival(AddInHost.Bob, () => send(composer));
             InspectorWindow privateComposer = compose(AddInHost.Alice, AddInHost.Bob, "Private notice", "<html><body>Only with a session</body></html>");
             MailItemObject privateMail = arrival(AddInHost.Bob, () => send(privateComposer));
@@ -244,6 +250,31 @@ namespace TaldaDor.Tests
             IFormRegion reopened = region((InspectorWindow)_host.ActiveInspector(), "FormComposer");
             Assert.Equal("TaldaDor e-mail with errors - click for details", member<Microsoft.Vbe.Interop.Forms.Label>(reopened, "labelStatus").Caption);
             Assert.Equal("ACCESS", member<List<MessageError>>(reopened, "_errors").Single().Code);
+
+            // Sent again after a new sign-in, the new request takes the place of the failed one.
+            long failed = ThisAddIn.SubmissionsManager.GetLastSubmissionByMailEntryId(queueId).Id;
+            signIn(AddInHost.Alice, "Alice2024!");
+            arrival(AddInHost.Bob, () => send((InspectorWindow)_host.ActiveInspector()));
+            Assert.False(ThisAddIn.SubmissionsManager.SubmissionExists(failed));
+        }
+
+        [Fact]
+        public void SendWithATokenTheServerNoLongerAcceptsAsksForANewSignInFirst()
+        {
+            InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Bob, "Minutes", "<html><body>Held back until signed in</body></html>");
+            ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice).CreateProxy().Logout();
+            send(composer);
+            Assert.Null(ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice));
+            Assert.Null(Utils.GetMailPropertyValue(composer.Item, "DRAFTGUID"));
+
+            LoginDialog dialog = System.Windows.Forms.Application.OpenForms.OfType<LoginDialog>().Single();
+            LoginPanelsContainer panels = dialog.Controls.OfType<LoginPanelsContainer>().Single();
+            Assert.Equal(LoginViewType.NormalLogin, panels.CurrentLoginView);
+            UIUtils.TextBoxSetText(panels.CurrentLoginControl, find<TextBox>(panels.CurrentLoginControl, "Email"), AddInHost.Alice);
+            UIUtils.TextBoxSetText(panels.CurrentLoginControl, find<TextBox>(panels.CurrentLoginControl, "Password"), "Alice2024!");
+            panels.ConfirmButton.PerformClick();
+            waitFor(() => dialog.IsDisposed);
+            arrival(AddInHost.Bob, () => send(composer));
         }
 
         [Fact]

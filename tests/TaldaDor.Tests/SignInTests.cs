@@ -23,6 +23,8 @@ namespace TaldaDor.Tests
         readonly ServiceFixture _service;
         readonly List<string> _messages = new List<string>();
         readonly System.Windows.Forms.Timer _messageCloser = new System.Windows.Forms.Timer { Interval = 50 };
+        // Under Mono no domain can be created once one was unloaded: they are unloaded together at the end.
+        readonly List<AppDomain> _nextStarts = new List<AppDomain>();
 
         public SignInTests(ServiceFixture service)
         {
@@ -42,6 +44,7 @@ namespace TaldaDor.Tests
 
         public void Dispose()
         {
+            _nextStarts.ForEach(AppDomain.Unload);
             _messageCloser.Dispose();
             foreach (LoginDialog dialog in Application.OpenForms.OfType<LoginDialog>().ToList())
                 dialog.Close();
@@ -133,16 +136,21 @@ namespace TaldaDor.Tests
             Assert.Equal(session.Token, association.Token);
             Assert.False(ThisAddIn.IsLoginDialogVisible());
 
+            bool logoutDisabled;
+            Assert.Equal(session.Token, nextStart("0", out logoutDisabled));
+            Assert.False(logoutDisabled);
+            // With Windows sign-in the default account's session is the Windows one at every start.
+            Assert.NotEqual(session.Token, nextStart("1", out logoutDisabled));
+            Assert.True(logoutDisabled);
+        }
+
+        /// <summary>The token of the default account's session after the add-in started again on a copy of the storage.</summary>
+        string nextStart(string kerberosAuth, out bool logoutDisabled)
+        {
             AppDomain next = AppDomain.CreateDomain("next start", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
-            try
-            {
-                NextStart start = (NextStart)next.CreateInstanceAndUnwrap(typeof(NextStart).Assembly.FullName, typeof(NextStart).FullName);
-                Assert.Equal(session.Token, start.RestoredToken(_service.BaseAddress, copyOfStorage()));
-            }
-            finally
-            {
-                AppDomain.Unload(next);
-            }
+            _nextStarts.Add(next);
+            NextStart start = (NextStart)next.CreateInstanceAndUnwrap(typeof(NextStart).Assembly.FullName, typeof(NextStart).FullName);
+            return start.RestoredToken(_service.BaseAddress, copyOfStorage(), kerberosAuth, out logoutDisabled);
         }
 
         [Fact]
@@ -222,23 +230,27 @@ namespace TaldaDor.Tests
     /// </summary>
     public class NextStart : MarshalByRefObject
     {
-        public string RestoredToken(string url, string basePath)
+        public string RestoredToken(string url, string basePath, string kerberosAuth, out bool logoutDisabled)
         {
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\TaldaDor\Outlook Encryptor"))
             {
                 object startupLogin = key.GetValue("StartupLogin");
                 key.SetValue("Url", url);
                 key.SetValue("StartupLogin", "0");
+                key.SetValue("KerberosAuth", kerberosAuth);
                 key.SetValue("extensionBasePath", basePath);
                 new Microsoft.Office.Interop.Outlook.ApplicationClass(AddInHost.Alice, AddInHost.Bob).LoadAddIn(typeof(ThisAddIn));
+                ThisAddIn.WaitInitialization();
                 key.DeleteValue("extensionBasePath", false);
+                key.DeleteValue("KerberosAuth", false);
                 if (startupLogin != null)
                     key.SetValue("StartupLogin", startupLogin);
                 else
                     key.DeleteValue("StartupLogin", false);
             }
-            ThisAddIn.WaitInitialization();
-            return ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice)?.Token;
+            SessionInfo session = ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice);
+            logoutDisabled = session != null && session.LogoutDisabled;
+            return session?.Token;
         }
     }
 }

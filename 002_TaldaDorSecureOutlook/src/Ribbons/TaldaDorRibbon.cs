@@ -75,6 +75,12 @@ namespace TaldaDor.SecureOutlook.Ribbons
             }
         }
 
+        public string composeGetAccessType(Microsoft.Office.Core.IRibbonControl control)
+        {
+            FormComposer composer = getFormComposer();
+            return composer != null ? composer.GetCurrentAccessTypeId() : null;
+        }
+
         public void composeShowOptionsDialog(Microsoft.Office.Core.IRibbonControl control)
         {
             FormComposer composer = getFormComposer();
