@@ -198,6 +198,18 @@ namespace TaldaDor.Tests
             Assert.Equal(messageId(mail), proxy.GetMessageInfo(messageId(answer)).ReplyFrom);
         }
         [Fact]
+        public void MailComposedInOneMailboxIsSentFromTheAccountChosenInItsFromField()
+        {
+            InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Alice, "From the other box", "<html><body>Sent as Bob</body></html>");
+            withDialogs(() => find<ComboBox>(composer, "from").SelectedItem = AddInHost.Bob, form => click(form, "btnConfirm"));
+            composer.Ribbon.SelectItem("composeAccessType", 0);
+            MailItemObject mail = arrival(AddInHost.Alice, () => send(composer));
+            Assert.Equal(AddInHost.Bob, mail.SenderEmailAddress);
+            var proxy = ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice).CreateProxy();
+            Assert.Equal(AddInHost.Bob, proxy.GetMessageInfo(messageId(mail)).Sender.Email);
+        }
+
+        [Fact]
         public void PublicMessageReadsWithThePublicTokenWhilePrivateOnesNeedAValidSession()
         {
             InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Bob, "Public notice", "<html><body>Readable without sign-in</body></html>");

@@ -4,8 +4,9 @@
 // Layout format (UTF-8 text): one control a line, "Type Name Left Top Width Height [Text...]"; lines starting
 // with '#' are comments. Type is one of OlkTextBox OlkLabel OlkCommandButton OlkListBox _DRecipientControl
 // _DDocSiteControl UserForm Label. A control lying inside an earlier UserForm is drawn inside it. Fields are
-// bound to the item by name: Subject, To, CC, BCC and From (the sending account while composing, the sender
-// when reading); a _DDocSiteControl shows the body. In read mode bound fields are read-only.
+// bound to the item by name: Subject, To, CC, BCC and From (the sender when reading; while composing the
+// sending account, an OlkTextBox then being a choice of the host's accounts); a _DDocSiteControl shows the
+// body. In read mode bound fields are read-only.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -53,10 +54,11 @@ namespace Microsoft.Office.Stub
             var frames = new List<FormControl>();
             foreach (var m in lines)
             {
-                var control = create(m.Groups[1].Value);
+                var name = m.Groups[2].Value;
+                bool choice = item != null && compose && name.Equals("From", StringComparison.OrdinalIgnoreCase);
+                var control = create(m.Groups[1].Value, choice ? item.Session.AccountList.Select(a => a.SmtpAddress) : null);
                 if (control == null) continue;
                 var bounds = new Rectangle(int.Parse(m.Groups[3].Value), int.Parse(m.Groups[4].Value), int.Parse(m.Groups[5].Value), int.Parse(m.Groups[6].Value));
-                var name = m.Groups[2].Value;
                 control.Ui.Name = name;
                 if (m.Groups[7].Success) control.Ui.Text = m.Groups[7].Value;
                 var frame = frames.LastOrDefault(f => f.Bounds.Contains(bounds));
@@ -87,11 +89,11 @@ namespace Microsoft.Office.Stub
             return layout;
         }
 
-        private static FormControl create(string type)
+        private static FormControl create(string type, IEnumerable<string> accounts)
         {
             switch (type)
             {
-                case "OlkTextBox": return new OlkTextBoxControl();
+                case "OlkTextBox": return accounts != null ? new OlkTextBoxControl(accounts) : new OlkTextBoxControl();
                 case "OlkLabel": return new OlkLabelControl();
                 case "OlkCommandButton": return new OlkCommandButtonControl();
                 case "OlkListBox": return new OlkListBoxControl();
@@ -105,8 +107,8 @@ namespace Microsoft.Office.Stub
 
         private void bind(FormControl control, string name, bool compose)
         {
-            var box = control.Ui as TextBox;
-            if (box == null) return;
+            var box = control.Ui;
+            if (!(box is TextBox || box is ComboBox)) return;
             Func<string> read;
             Action<string> write;
             string property = name;
@@ -132,7 +134,7 @@ namespace Microsoft.Office.Stub
                     default: return;
                 }
             }
-            box.ReadOnly = !compose;
+            if (box is TextBox) ((TextBox)box).ReadOnly = !compose;
             bool loading = true;
             box.Text = read() ?? string.Empty;
             loading = false;
@@ -202,9 +204,17 @@ namespace Microsoft.Office.Stub
     public class OlkTextBoxControl : FormControl, OlkTextBox
     {
         public OlkTextBoxControl() : this(new TextBox()) { }
-        protected OlkTextBoxControl(TextBox box) : base(box)
+
+        /// <summary>A choice of the given accounts (the From field while composing): one Change per choice.</summary>
+        internal OlkTextBoxControl(IEnumerable<string> accounts) : this(new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList })
         {
-            box.TextChanged += (s, e) => { BeforeChange?.Invoke(); Change?.Invoke(); };
+            ((ComboBox)Ui).Items.AddRange(accounts.ToArray<object>());
+        }
+
+        protected OlkTextBoxControl(WinControl box) : base(box)
+        {
+            EventHandler changed = (s, e) => { BeforeChange?.Invoke(); Change?.Invoke(); };
+            if (box is ComboBox) ((ComboBox)box).SelectedIndexChanged += changed; else box.TextChanged += changed;
             box.Click += (s, e) => Click?.Invoke();
         }
         public dynamic Value { get => Ui.Text; set => Ui.Text = Convert.ToString(value); }

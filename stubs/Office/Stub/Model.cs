@@ -324,6 +324,14 @@ namespace Microsoft.Office.Stub
             return !cancel;
         }
 
+        /// <summary>Stores the item; a draft goes to the Drafts folder of the account that will send it.</summary>
+        internal override void Store()
+        {
+            if (!Sent && Folder == Folder.StoreObject.Folder(OlDefaultFolders.olFolderDrafts))
+                ((AccountObject)SendUsingAccount).Store.Folder(OlDefaultFolders.olFolderDrafts).Put(this);
+            base.Store();
+        }
+
         void _MailItem.Save()
         {
             bool cancel = false;
