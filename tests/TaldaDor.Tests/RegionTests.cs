@@ -210,6 +210,26 @@ namespace TaldaDor.Tests
         }
 
         [Fact]
+        public void PlainReaderShowsTheSentTime()
+        {
+            var plain = (MailItemObject)folder(AddInHost.Alice, OlDefaultFolders.olFolderDrafts).Items.Add(OlItemType.olMailItem);
+            plain.To = AddInHost.Bob;
+            plain.Subject = "Plain note";
+            MailItemObject mail = arrival(AddInHost.Bob, plain.SendItem);
+            ThisAddIn.SettingsManager.ShowCustomViewUnencryptedEmail = true;
+            try
+            {
+                mail.Display(false);
+            }
+            finally
+            {
+                ThisAddIn.SettingsManager.ShowCustomViewUnencryptedEmail = false;
+            }
+            IFormRegion reader = region((InspectorWindow)_host.ActiveInspector(), "FormReaderUnencryptedEmail");
+            Assert.Equal(mail.SentOn.ToString("g"), (string)member<OlkTextBox>(reader, "olkTextBox1").Value);
+        }
+
+        [Fact]
         public void PublicMessageReadsWithThePublicTokenWhilePrivateOnesNeedAValidSession()
         {
             InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Bob, "Public notice", "<html><body>Readable without sign-in</body></html>");

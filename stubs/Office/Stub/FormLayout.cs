@@ -1,12 +1,13 @@
 // Stand-in for the mail client that hosts the add-in: the controls of imported form regions, drawn from the
 // host's plain layout format and backed by WinForms controls.
 //
-// Layout format (UTF-8 text): one control a line, "Type Name Left Top Width Height [Text...]"; lines starting
-// with '#' are comments. Type is one of OlkTextBox OlkLabel OlkCommandButton OlkListBox _DRecipientControl
-// _DDocSiteControl UserForm Label. A control lying inside an earlier UserForm is drawn inside it. Fields are
-// bound to the item by name: Subject, To, CC, BCC and From (the sender when reading; while composing the
-// sending account, an OlkTextBox then being a choice of the host's accounts); a _DDocSiteControl shows the
-// body. In read mode bound fields are read-only.
+// Layout format (UTF-8 text): one control a line, "Type Name[:Field] Left Top Width Height [Text...]"; lines
+// starting with '#' are comments. Type is one of OlkTextBox OlkLabel OlkCommandButton OlkListBox
+// _DRecipientControl _DDocSiteControl UserForm Label. A control lying inside an earlier UserForm is drawn
+// inside it. A control is bound to the item's Field, else to the field of its name: Subject, To, CC, BCC,
+// From (the sender when reading; while composing the sending account, an OlkTextBox then being a choice of
+// the host's accounts) and SentOn (the sent time, read-only); a _DDocSiteControl shows the body. In read mode
+// bound fields are read-only.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -54,8 +55,10 @@ namespace Microsoft.Office.Stub
             var frames = new List<FormControl>();
             foreach (var m in lines)
             {
-                var name = m.Groups[2].Value;
-                bool choice = item != null && compose && name.Equals("From", StringComparison.OrdinalIgnoreCase);
+                var binding = m.Groups[2].Value.Split(new[] { ':' }, 2);
+                var name = binding[0];
+                var field = binding[binding.Length - 1];
+                bool choice = item != null && compose && field.Equals("From", StringComparison.OrdinalIgnoreCase);
                 var control = create(m.Groups[1].Value, choice ? item.Session.AccountList.Select(a => a.SmtpAddress) : null);
                 if (control == null) continue;
                 var bounds = new Rectangle(int.Parse(m.Groups[3].Value), int.Parse(m.Groups[4].Value), int.Parse(m.Groups[5].Value), int.Parse(m.Groups[6].Value));
@@ -84,7 +87,7 @@ namespace Microsoft.Office.Stub
                 if (control.Ui is Button && bounds.Height < 24) control.Ui.Font = new Font(control.Ui.Font.FontFamily, 7f);
                 if (control is UserFormControl) frames.Add(control);
                 layout._controls[name] = control;
-                if (item != null) layout.bind(control, name, compose);
+                if (item != null) layout.bind(control, field, compose);
             }
             return layout;
         }
@@ -110,7 +113,7 @@ namespace Microsoft.Office.Stub
             var box = control.Ui;
             if (!(box is TextBox || box is ComboBox)) return;
             Func<string> read;
-            Action<string> write;
+            Action<string> write = null;
             string property = name;
             if (control is DocSiteControl)
             {
@@ -131,15 +134,16 @@ namespace Microsoft.Office.Stub
                         read = () => compose ? ((AccountObject)_item.SendUsingAccount).SmtpAddress : _item.SenderName;
                         write = v => { var account = _item.Session.AccountOf(v); if (account != null) _item.SendUsingAccount = account; };
                         break;
+                    case "SENTON": read = () => _item.Sent ? _item.SentOn.ToString("g") : string.Empty; break;
                     default: return;
                 }
             }
-            if (box is TextBox) ((TextBox)box).ReadOnly = !compose;
+            if (box is TextBox) ((TextBox)box).ReadOnly = !compose || write == null;
             bool loading = true;
             box.Text = read() ?? string.Empty;
             loading = false;
             bool writing = false;
-            control.BeforeChange = () => { if (!loading && compose) { writing = true; write(box.Text); writing = false; } };
+            control.BeforeChange = () => { if (!loading && compose && write != null) { writing = true; write(box.Text); writing = false; } };
             Action<string> changed = p =>
             {
                 if (p != property || writing) return;

@@ -289,6 +289,7 @@ namespace Microsoft.Office.Stub
         public string SenderName { get; internal set; }
         public string SenderEmailAddress { get; internal set; }
         public DateTime ReceivedTime { get; internal set; }
+        public DateTime SentOn { get; internal set; }
         public bool Sent { get; internal set; }
         public Recipients Recipients => _recipients;
         public Attachments Attachments => _attachments;
@@ -351,7 +352,7 @@ namespace Microsoft.Office.Stub
             var account = (AccountObject)SendUsingAccount;
             SenderName = account.SmtpAddress;
             SenderEmailAddress = account.SmtpAddress;
-            ReceivedTime = DateTime.Now;
+            SentOn = ReceivedTime = DateTime.Now;
             Sent = true;
             Session.Application.CloseInspectorOf(this);
             account.Store.Folder(OlDefaultFolders.olFolderSentMail).Put(this);
@@ -366,7 +367,7 @@ namespace Microsoft.Office.Stub
             var copy = new MailItemObject(Session, folder)
             {
                 _subject = _subject, _htmlBody = _htmlBody, _bodyFormat = _bodyFormat,
-                SenderName = SenderName, SenderEmailAddress = SenderEmailAddress, ReceivedTime = ReceivedTime, Sent = true
+                SenderName = SenderName, SenderEmailAddress = SenderEmailAddress, ReceivedTime = ReceivedTime, SentOn = SentOn, Sent = true
             };
             foreach (var r in _recipients.All) copy._recipients.Add(r.Address).Type = r.Type;
             foreach (AttachmentObject a in _attachments) copy._attachments.AddCopy(a);
