@@ -48,13 +48,7 @@ namespace TaldaDor.SecureOutlook
 
         private void onCurrentAccountChanged(object sender, AccountAssociation account)
         {
-            // A signed-in account shows the sign-out view, any other the sign-in view; the view takes the
-            // account after the switch, and the sign-out button is labelled once it knows the account.
-            LoginViewType view = ThisAddIn.SessionsManager.GetSession(account.EMailAccount) != null ? LoginViewType.Logout : LoginViewType.NormalLogin;
-            loginPanelsContainer.ChangeLoginView(view);
-            loginPanelsContainer.CurrentAccount = account;
-            if (view == LoginViewType.Logout)
-                loginPanelsContainer.ChangeLoginView(view);
+            LoginDialog.ShowAccount(loginPanelsContainer, account);
         }
 
         private void onConfirmClick(object sender, EventArgs e)

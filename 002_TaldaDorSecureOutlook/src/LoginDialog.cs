@@ -16,13 +16,20 @@ namespace TaldaDor.SecureOutlook
             InitializeComponent();
             AcceptButton = loginPanelsContainer.ConfirmButton;
             loginPanelsContainer.ConfirmButton.Click += onConfirmClick;
-            // A signed-in account opens on the sign-out view, any other on the sign-in view; the view takes
-            // the account after the switch, and the sign-out button is labelled once it knows the account.
+            ShowAccount(loginPanelsContainer, account);
+        }
+
+        /// <summary>
+        /// A signed-in account shows the sign-out view, any other the sign-in view; the view takes the
+        /// account after the switch, and the sign-out button is labelled once it knows the account.
+        /// </summary>
+        internal static void ShowAccount(LoginPanelsContainer container, AccountAssociation account)
+        {
             LoginViewType view = ThisAddIn.SessionsManager.GetSession(account.EMailAccount) != null ? LoginViewType.Logout : LoginViewType.NormalLogin;
-            loginPanelsContainer.ChangeLoginView(view);
-            loginPanelsContainer.CurrentAccount = account;
+            container.ChangeLoginView(view);
+            container.CurrentAccount = account;
             if (view == LoginViewType.Logout)
-                loginPanelsContainer.ChangeLoginView(view);
+                container.ChangeLoginView(view);
         }
 
         public void SetCloseAction(Action action)
