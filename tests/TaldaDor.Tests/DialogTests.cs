@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using TaldaDor.Proxy;
@@ -12,6 +11,7 @@ using TaldaDor.SecureOutlook.Controls;
 using TaldaDor.SecureOutlook.Domain;
 using TaldaDor.SecureOutlook.Managers;
 using Xunit;
+using static TaldaDor.Tests.Forms;
 
 namespace TaldaDor.Tests
 {
@@ -26,61 +26,6 @@ namespace TaldaDor.Tests
         public DialogTests(ServiceFixture service)
         {
             _service = service;
-        }
-
-        /// <summary>
-        /// Runs run() and hands each form that opens meanwhile, modal ones included, to onDialog,
-        /// posted to the message loop so that a dialog it opens in turn is handed on too. A failure
-        /// closes the forms opened since and is thrown once run() returns.
-        /// </summary>
-        static void withDialogs(Action run, Action<Form> onDialog)
-        {
-            var before = Application.OpenForms.Cast<Form>().ToList();
-            var seen = new HashSet<Form>(before);
-            ExceptionDispatchInfo failure = null;
-            using (var timer = new Timer { Interval = 50 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-                        if (form.Visible && seen.Add(form))
-                            form.BeginInvoke((Action)(() =>
-                            {
-                                try
-                                {
-                                    onDialog(form);
-                                }
-                                catch (Exception ex)
-                                {
-                                    failure = failure ?? ExceptionDispatchInfo.Capture(ex);
-                                    foreach (Form opened in Application.OpenForms.Cast<Form>().Except(before).ToList())
-                                        opened.Close();
-                                }
-                            }));
-                };
-                timer.Start();
-                run();
-            }
-            failure?.Throw();
-        }
-
-        static T find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true).Single();
-        }
-
-        static IEnumerable<T> all<T>(Control parent) where T : Control
-        {
-            foreach (Control c in parent.Controls)
-            {
-                if (c is T t) yield return t;
-                foreach (var inner in all<T>(c)) yield return inner;
-            }
-        }
-
-        static void click(Control parent, string button)
-        {
-            find<Button>(parent, button).PerformClick();
         }
 
         static Template template()
@@ -99,28 +44,28 @@ namespace TaldaDor.Tests
             {
                 dialog.CurrentTemplate = predefined;
                 dialog.Show();
-                var marker = find<Panel>(dialog, "pnlTemplatePersonalized");
+                var marker = Find<Panel>(dialog, "pnlTemplatePersonalized");
                 Assert.False(marker.Visible);
 
-                withDialogs(() => click(dialog, "btnTemplateOptions"), form =>
+                WithDialogs(() => Click(dialog, "btnTemplateOptions"), form =>
                 {
-                    var rows = all<TemplateOptionControl>(form).ToList();
+                    var rows = Tree(form).OfType<TemplateOptionControl>().ToList();
                     Assert.Equal(new[] { "denyDownload" }, rows.Where(r => r.Visible).Select(r => r.TemplateOption.Id));
                     typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
-                        .Invoke(find<Label>(form, "lblShowAllOptions"), new object[] { EventArgs.Empty });
-                    rows = all<TemplateOptionControl>(form).ToList();
+                        .Invoke(Find<Label>(form, "lblShowAllOptions"), new object[] { EventArgs.Empty });
+                    rows = Tree(form).OfType<TemplateOptionControl>().ToList();
                     var expiry = rows.Single(r => r.TemplateOption.Id == "expiry");
                     Assert.False(rows.Single(r => r.TemplateOption.Id == "denyDownload").Editable);
                     Assert.IsType<ExpiryConfigurationControl>(expiry.ConfigurationPanel);
                     expiry.Selected = true;
                     expiry.ShowCustomProperties();
-                    find<RadioButton>(expiry, "rdoPeriod").Checked = true;
-                    find<TextBox>(expiry, "txtPeriodValue").Text = "0";
-                    click(form, "btnConfirm");
+                    Find<RadioButton>(expiry, "rdoPeriod").Checked = true;
+                    Find<TextBox>(expiry, "txtPeriodValue").Text = "0";
+                    Click(form, "btnConfirm");
                     Assert.True(form.Visible, "a period of 0 is refused");
-                    find<TextBox>(expiry, "txtPeriodValue").Text = "2";
-                    find<ComboBox>(expiry, "cmbPeriodType").SelectedIndex = 1;
-                    click(form, "btnConfirm");
+                    Find<TextBox>(expiry, "txtPeriodValue").Text = "2";
+                    Find<ComboBox>(expiry, "cmbPeriodType").SelectedIndex = 1;
+                    Click(form, "btnConfirm");
                 });
 
                 var current = dialog.CurrentTemplate;
@@ -149,7 +94,7 @@ namespace TaldaDor.Tests
             using (var dialog = new PersonalKeyUpdateDialog())
             {
                 dialog.Session = new SessionInfo(login.Token, "alice@example.com", login.Account, null, null, false, false);
-                withDialogs(() => dialog.ShowDialog(), form =>
+                WithDialogs(() => dialog.ShowDialog(), form =>
                 {
                     if (form is MessageCommonDialog error)
                     {
@@ -157,10 +102,10 @@ namespace TaldaDor.Tests
                         error.Close();
                         return;
                     }
-                    typeText(form, "PrivateKey", key);
-                    typeText(form, "PrivateKeyConfirm", confirm);
-                    typeText(form, "PrivateKeyHint", hint);
-                    click(form, "btnConfirm");
+                    TypeText(form, "PrivateKey", key);
+                    TypeText(form, "PrivateKeyConfirm", confirm);
+                    TypeText(form, "PrivateKeyHint", hint);
+                    Click(form, "btnConfirm");
                     if (form.Visible)
                         form.Close();
                 });
@@ -179,12 +124,6 @@ namespace TaldaDor.Tests
                 }
             }
         }
-
-        static void typeText(Control form, string name, string text)
-        {
-            UIUtils.TextBoxSetText(form, find<TextBox>(form, name), text);
-        }
-
         [Fact]
         public void PhoneNumbersFollowTheNumberRules()
         {
@@ -204,19 +143,19 @@ namespace TaldaDor.Tests
             {
                 dialog.PhoneNumbers = numbers;
                 DialogResult result = DialogResult.None;
-                withDialogs(() => result = dialog.ShowAsDialog(0, 0, 800, 600), form =>
+                WithDialogs(() => result = dialog.ShowAsDialog(0, 0, 800, 600), form =>
                 {
-                    var rows = all<PhoneNumberControl>(form).ToDictionary(r => r.EmailAccount);
-                    click(form, "btnConfirm");
+                    var rows = Tree(form).OfType<PhoneNumberControl>().ToDictionary(r => r.EmailAccount);
+                    Click(form, "btnConfirm");
                     Assert.True(form.Visible);
                     Assert.Equal(new[] { false, true, true, true, false }, rows.Values.Select(r => r.HasError));
-                    Assert.Equal(rows["ben@example.com"].ErrorMessage, find<Label>(form, "lblError").Text);
+                    Assert.Equal(rows["ben@example.com"].ErrorMessage, Find<Label>(form, "lblError").Text);
                     Assert.NotEqual(rows["cid@example.com"].ErrorMessage, rows["dan@example.com"].ErrorMessage);
 
                     rows["ben@example.com"].TelephoneNumber = "+39 333 7654321";
                     rows["cid@example.com"].TelephoneNumber = "+41 44 668 18 00";
                     rows["dan@example.com"].TelephoneNumber = "+39 347 1112224";
-                    click(form, "btnConfirm");
+                    Click(form, "btnConfirm");
                 });
 
                 Assert.Equal(DialogResult.OK, result);
@@ -240,9 +179,9 @@ namespace TaldaDor.Tests
             });
             var shown = new List<string[]>();
 
-            withDialogs(() => typeof(FormComposer).GetMethod("onMessageBarClick", flags).Invoke(composer, null), form =>
+            WithDialogs(() => typeof(FormComposer).GetMethod("onMessageBarClick", flags).Invoke(composer, null), form =>
             {
-                shown.AddRange(find<ListView>(form, "lstErrors").Items.Cast<ListViewItem>().Select(i => new[] { i.SubItems[0].Text, i.SubItems[1].Text }));
+                shown.AddRange(Find<ListView>(form, "lstErrors").Items.Cast<ListViewItem>().Select(i => new[] { i.SubItems[0].Text, i.SubItems[1].Text }));
                 form.Close();
             });
 

@@ -13,6 +13,7 @@ using TaldaDor.Proxy.Dto.Request;
 using TaldaDor.SecureOutlook;
 using TaldaDor.SecureOutlook.Controls;
 using Xunit;
+using static TaldaDor.Tests.Forms;
 
 namespace TaldaDor.Tests
 {
@@ -56,17 +57,6 @@ namespace TaldaDor.Tests
                 token = proxy.Login(new LoginRequest { Username = user, Password = password, OneTimePassword = _service.Server.LastOneTimeCode(user) }).Token;
             }
             ThisAddIn.SessionsManager.CreateSessionFromAccount(new AccountAssociation { EMailAccount = user, Token = token });
-        }
-
-        static void waitFor(Func<bool> done, int seconds = 20)
-        {
-            DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!done() && DateTime.Now < end)
-            {
-                System.Windows.Forms.Application.DoEvents();
-                Thread.Sleep(20);
-            }
-            Assert.True(done());
         }
 
         MAPIFolder folder(string account, OlDefaultFolders kind)
@@ -118,7 +108,7 @@ namespace TaldaDor.Tests
             MAPIFolder inbox = folder(account, OlDefaultFolders.olFolderInbox);
             int before = inbox.Items.Count;
             act();
-            waitFor(() => inbox.Items.Count > before);
+            Assert.True(Pump(() => inbox.Items.Count > before));
             return inbox.Items.Cast<MailItemObject>().Last();
         }
 
@@ -129,7 +119,7 @@ namespace TaldaDor.Tests
             var inspector = (InspectorWindow)_host.ActiveInspector();
             reader = region(inspector, "FormReaderEncryptedEmail");
             IFormRegion shown = reader;
-            waitFor(() => member<bool>(shown, "_decryptCompleted") && !member<Control>(shown, "labelStatus").Text.Contains("decrypting"));
+            Assert.True(Pump(() => member<bool>(shown, "_decryptCompleted") && !member<Control>(shown, "labelStatus").Text.Contains("decrypting")));
             return inspector;
         }
 
@@ -138,38 +128,6 @@ namespace TaldaDor.Tests
             long id;
             Assert.NotNull(Utils.extractMailAccessFromBody(mail.HTMLBody, out id));
             return id;
-        }
-
-        /// <summary>Runs run() and hands each form that opens meanwhile, modal ones included, to onDialog.</summary>
-        static void withDialogs(Action run, Action<Form> onDialog)
-        {
-            var seen = new HashSet<Form>(System.Windows.Forms.Application.OpenForms.Cast<Form>());
-            using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList())
-                        if (form.Visible && seen.Add(form))
-                            onDialog(form);
-                };
-                timer.Start();
-                run();
-            }
-        }
-
-        static void click(Control parent, string button)
-        {
-            ((Button)parent.Controls.Find(button, true).Single()).PerformClick();
-        }
-
-        static T find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true).Single();
-        }
-
-        static IEnumerable<Control> tree(Control parent)
-        {
-            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(tree(c)));
         }
 
         [Fact]
@@ -201,7 +159,7 @@ namespace TaldaDor.Tests
         public void MailComposedInOneMailboxIsSentFromTheAccountChosenInItsFromField()
         {
             InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Alice, "From the other box", "<html><body>Sent as Bob</body></html>");
-            withDialogs(() => find<ComboBox>(composer, "from").SelectedItem = AddInHost.Bob, form => click(form, "btnConfirm"));
+            WithDialogs(() => Find<ComboBox>(composer, "from").SelectedItem = AddInHost.Bob, form => Click(form, "btnConfirm"));
             composer.Ribbon.SelectItem("composeAccessType", 0);
             MailItemObject mail = arrival(AddInHost.Alice, () => send(composer));
             Assert.Equal(AddInHost.Bob, mail.SenderEmailAddress);
@@ -233,13 +191,13 @@ namespace TaldaDor.Tests
         public void PublicMessageReadsWithThePublicTokenWhilePrivateOnesNeedAValidSession()
         {
             InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Bob, "Public notice", "<html><body>Readable without sign-in</body></html>");
-            withDialogs(() => Assert.True(composer.Ribbon.ClickControl("composeTemplate")), form => form.BeginInvoke((Action)(() =>
+            WithDialogs(() => Assert.True(composer.Ribbon.ClickControl("composeTemplate")), form =>
             {
                 ((MessageSecurityOptionsDialog)form).CurrentAccessLevel = TaldaDor.Proxy.Dto.Enums.ShareAccessType.NoLogin;
-                click(form, "btnConfirm");
-            })));
+                Click(form, "btnConfirm");
+            });
             // The ribbon's drop-down shows the level chosen in the options dialog.
-            Assert.Equal("No login", tree(composer.Ribbon).OfType<ComboBox>().Single(c => c.Items.Contains("No login")).Text);
+            Assert.Equal("No login", Tree(composer.Ribbon).OfType<ComboBox>().Single(c => c.Items.Contains("No login")).Text);
             MailItemObject publicMail = arrival(AddInHost.Bob, () => send(composer));
             InspectorWindow privateComposer = compose(AddInHost.Alice, AddInHost.Bob, "Private notice", "<html><body>Only with a session</body></html>");
             MailItemObject privateMail = arrival(AddInHost.Bob, () => send(privateComposer));
@@ -263,12 +221,12 @@ namespace TaldaDor.Tests
             InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Bob, "Budget", "<html><body>Numbers</body></html>");
             // The service refuses the sender's token once the user has confirmed the send-time options.
             ThisAddIn.SettingsManager.InteractiveSendMode = true;
-            MailItemObject warning = arrival(AddInHost.Alice, () => withDialogs(() => Assert.False(composer.Ribbon.ExecuteCommand("SendDefault")), form =>
+            MailItemObject warning = arrival(AddInHost.Alice, () => WithDialogs(() => Assert.False(composer.Ribbon.ExecuteCommand("SendDefault")), form =>
             {
                 if (form.GetType().Name == "MessageSecurityOptionsDialog")
                 {
                     ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice).CreateProxy().Logout();
-                    click(form, "btnConfirm");
+                    Click(form, "btnConfirm");
                 }
             }));
             Assert.Contains("could not be sent", warning.Subject);
@@ -277,8 +235,8 @@ namespace TaldaDor.Tests
             MailItemObject draft = folder(AddInHost.Alice, OlDefaultFolders.olFolderDrafts).Items.Cast<MailItemObject>().Single(m => m.Subject == "Budget");
             // The worker stores the failure once the warning mail has gone.
             string queueId = Utils.GetMailPropertyValue(draft, "DRAFTGUID");
-            waitFor(() => ThisAddIn.SubmissionsManager.GetLastSubmissionByMailEntryId(queueId).Status == "ERROR");
-            withDialogs(() => draft.Display(false), form => click(form, "btnConfirm"));
+            Assert.True(Pump(() => ThisAddIn.SubmissionsManager.GetLastSubmissionByMailEntryId(queueId).Status == "ERROR"));
+            WithDialogs(() => draft.Display(false), form => Click(form, "btnConfirm"));
             IFormRegion reopened = region((InspectorWindow)_host.ActiveInspector(), "FormComposer");
             Assert.Equal("TaldaDor e-mail with errors - click for details", member<Microsoft.Vbe.Interop.Forms.Label>(reopened, "labelStatus").Caption);
             Assert.Equal("ACCESS", member<List<MessageError>>(reopened, "_errors").Single().Code);
@@ -300,12 +258,8 @@ namespace TaldaDor.Tests
             Assert.Null(Utils.GetMailPropertyValue(composer.Item, "DRAFTGUID"));
 
             LoginDialog dialog = System.Windows.Forms.Application.OpenForms.OfType<LoginDialog>().Single();
-            LoginPanelsContainer panels = dialog.Controls.OfType<LoginPanelsContainer>().Single();
-            Assert.Equal(LoginViewType.NormalLogin, panels.CurrentLoginView);
-            UIUtils.TextBoxSetText(panels.CurrentLoginControl, find<TextBox>(panels.CurrentLoginControl, "Email"), AddInHost.Alice);
-            UIUtils.TextBoxSetText(panels.CurrentLoginControl, find<TextBox>(panels.CurrentLoginControl, "Password"), "Alice2024!");
-            panels.ConfirmButton.PerformClick();
-            waitFor(() => dialog.IsDisposed);
+            SignIn(dialog, AddInHost.Alice, "Alice2024!");
+            Assert.True(Pump(() => dialog.IsDisposed));
             arrival(AddInHost.Bob, () => send(composer));
         }
 
@@ -313,12 +267,12 @@ namespace TaldaDor.Tests
         public void StoredFileChosenInTheFileSelectorTravelsWithTheMessage()
         {
             InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Bob, "Report", "<html><body>See the file</body></html>");
-            withDialogs(() => Assert.True(composer.Ribbon.ClickControl("composeAddResource")), form =>
+            WithDialogs(() => Assert.True(composer.Ribbon.ClickControl("composeAddResource")), form =>
             {
                 var grid = (DataGridView)form.Controls.Find("fileListView", true).Single();
                 grid.ClearSelection();
                 grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["NameColumn"].Value == "report.pdf").Selected = true;
-                click(form, "btnOk");
+                Click(form, "btnOk");
             });
             IFormRegion composerRegion = region(composer, "FormComposer");
             Assert.Equal("5001", member<List<TaldaDor.Proxy.Dto.Commons.ObjectReference>>(composerRegion, "_resources").Single().id);
@@ -333,12 +287,12 @@ namespace TaldaDor.Tests
         public void MessageWithAPersonalKeyReadsBackOnceTheKeyIsTypedAtThePrompt()
         {
             InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Bob, "Salaries", "<html><body>Only with the key</body></html>");
-            withDialogs(() => Assert.True(composer.Ribbon.ClickControl("composePersonalKey")), form =>
+            WithDialogs(() => Assert.True(composer.Ribbon.ClickControl("composePersonalKey")), form =>
             {
-                UIUtils.TextBoxSetText(form, find<TextBox>(form, "PrivateKey"), "Key12345");
-                UIUtils.TextBoxSetText(form, find<TextBox>(form, "PrivateKeyConfirm"), "Key12345");
-                UIUtils.TextBoxSetText(form, find<TextBox>(form, "PrivateKeyHint"), "my hint");
-                click(form, "btnConfirm");
+                TypeText(form, "PrivateKey", "Key12345");
+                TypeText(form, "PrivateKeyConfirm", "Key12345");
+                TypeText(form, "PrivateKeyHint", "my hint");
+                Click(form, "btnConfirm");
             });
             Assert.True(composer.Ribbon.IsPressed("composePersonalKey"));
             MailItemObject mail = arrival(AddInHost.Bob, () => send(composer));
@@ -347,12 +301,12 @@ namespace TaldaDor.Tests
             var typed = new Queue<string>(new[] { "Wrong1234", "Key12345" });
             var hints = new List<string>();
             IFormRegion reader = null;
-            withDialogs(() => { IFormRegion shown; read(mail, out shown); reader = shown; }, form => form.BeginInvoke((Action)(() =>
+            WithDialogs(() => { IFormRegion shown; read(mail, out shown); reader = shown; }, form =>
             {
-                hints.Add(find<Label>(form, "lblHint").Text);
-                find<TextBox>(form, "txtPersonalKey").Text = typed.Dequeue();
-                click(form, "btnConfirm");
-            })));
+                hints.Add(Find<Label>(form, "lblHint").Text);
+                Find<TextBox>(form, "txtPersonalKey").Text = typed.Dequeue();
+                Click(form, "btnConfirm");
+            });
             Assert.Equal(new[] { "Hint: my hint", "Hint: my hint" }, hints);
             Assert.Equal("Salaries", member<Control>(reader, "lblSubjectValue").Text);
             Assert.Contains("Only with the key", member<WebBrowser>(reader, "message").DocumentText);
@@ -362,24 +316,24 @@ namespace TaldaDor.Tests
         public void ExpiredMessageIsHiddenInTheReader()
         {
             InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Bob, "Flash offer", "<html><body>Gone in a minute</body></html>");
-            withDialogs(() => Assert.True(composer.Ribbon.ClickControl("composeTemplate")), form => form.BeginInvoke((Action)(() =>
+            WithDialogs(() => Assert.True(composer.Ribbon.ClickControl("composeTemplate")), form =>
             {
                 if (form is MessageSecurityOptionsDialog)
                 {
-                    click(form, "btnTemplateOptions");
-                    click(form, "btnConfirm");
+                    Click(form, "btnTemplateOptions");
+                    Click(form, "btnConfirm");
                     return;
                 }
                 typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(find<Label>(form, "lblShowAllOptions"), new object[] { EventArgs.Empty });
-                var expiry = tree(form).OfType<TemplateOptionControl>().Single(r => r.TemplateOption.Id == "expiry");
+                    .Invoke(Find<Label>(form, "lblShowAllOptions"), new object[] { EventArgs.Empty });
+                var expiry = Tree(form).OfType<TemplateOptionControl>().Single(r => r.TemplateOption.Id == "expiry");
                 expiry.Selected = true;
                 expiry.ShowCustomProperties();
-                find<RadioButton>(expiry, "rdoPeriod").Checked = true;
-                find<TextBox>(expiry, "txtPeriodValue").Text = "1";
-                find<ComboBox>(expiry, "cmbPeriodType").SelectedIndex = 0;
-                click(form, "btnConfirm");
-            })));
+                Find<RadioButton>(expiry, "rdoPeriod").Checked = true;
+                Find<TextBox>(expiry, "txtPeriodValue").Text = "1";
+                Find<ComboBox>(expiry, "cmbPeriodType").SelectedIndex = 0;
+                Click(form, "btnConfirm");
+            });
             composer.Ribbon.SelectItem("composeAccessType", 0);
             // The one-minute template must not become the next composers' last used settings.
             bool useLast = ThisAddIn.SettingsManager.UseLastMessageSettings;
@@ -397,7 +351,7 @@ namespace TaldaDor.Tests
             IFormRegion reader;
             read(mail, out reader);
             Assert.Contains("Gone in a minute", member<WebBrowser>(reader, "message").DocumentText);
-            waitFor(() => member<Control>(reader, "labelStatus").Text == "TaldaDor encrypted e-mail - expired", 90);
+            Assert.True(Pump(() => member<Control>(reader, "labelStatus").Text == "TaldaDor encrypted e-mail - expired", 90));
             Assert.DoesNotContain("Gone in a minute", member<WebBrowser>(reader, "message").DocumentText);
             Assert.Equal("ACCESS", member<List<MessageError>>(reader, "_errorMessages").Single().Code);
         }

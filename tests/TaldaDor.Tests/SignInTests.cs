@@ -1,15 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using TaldaDor.SecureOutlook;
 using TaldaDor.SecureOutlook.Controls;
 using Xunit;
+using static TaldaDor.Tests.Forms;
 
 namespace TaldaDor.Tests
 {
@@ -52,42 +51,10 @@ namespace TaldaDor.Tests
             ThisAddIn.Logout();
         }
 
-        static bool pump(Func<bool> done)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!done() && watch.ElapsedMilliseconds < 20000)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-            return done();
-        }
-
         static LoginDialog openDialog()
         {
             ThisAddIn.Login();
             return Application.OpenForms.OfType<LoginDialog>().Single();
-        }
-
-        static LoginPanelsContainer panels(LoginDialog dialog)
-        {
-            return dialog.Controls.OfType<LoginPanelsContainer>().Single();
-        }
-
-        static void type(Control view, string name, string text)
-        {
-            UIUtils.TextBoxSetText(view, (TextBox)view.Controls.Find(name, true).Single(), text);
-        }
-
-        /// <summary>Types user name and password into the sign-in view and confirms.</summary>
-        static LoginPanelsContainer signIn(LoginDialog dialog, string user, string password)
-        {
-            LoginPanelsContainer container = panels(dialog);
-            Assert.Equal(LoginViewType.NormalLogin, container.CurrentLoginView);
-            type(container.CurrentLoginControl, "Email", user);
-            type(container.CurrentLoginControl, "Password", password);
-            container.ConfirmButton.PerformClick();
-            return container;
         }
 
         /// <summary>Alice's stored association, read on a connection of its own that is closed at once.</summary>
@@ -126,9 +93,9 @@ namespace TaldaDor.Tests
         public void SignInCreatesTheSessionAndTheStoredAssociationThatTheNextStartRestores()
         {
             LoginDialog dialog = openDialog();
-            signIn(dialog, AddInHost.Alice, "Alice2024!");
+            SignIn(dialog, AddInHost.Alice, "Alice2024!");
 
-            Assert.True(pump(() => dialog.IsDisposed));
+            Assert.True(Pump(() => dialog.IsDisposed));
             SessionInfo session = ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice);
             Assert.Equal(AddInHost.Alice, session.DalvovioAccount);
             AccountAssociation association = stored();
@@ -157,19 +124,19 @@ namespace TaldaDor.Tests
         public void OneTimeCodeIsAskedAndAWrongOneRefused()
         {
             LoginDialog dialog = openDialog();
-            LoginPanelsContainer container = signIn(dialog, AddInHost.Bob, "Bob2024!");
-            Assert.True(pump(() => container.CurrentLoginView == LoginViewType.StrongAuth && container.Enabled));
+            LoginPanelsContainer container = SignIn(dialog, AddInHost.Bob, "Bob2024!");
+            Assert.True(Pump(() => container.CurrentLoginView == LoginViewType.StrongAuth && container.Enabled));
             Assert.NotNull(_service.Server.LastOneTimeCode(AddInHost.Bob));
 
-            type(container.CurrentLoginControl, "ThoLevelCode", "000000");
+            TypeText(container.CurrentLoginControl, "ThoLevelCode", "000000");
             container.ConfirmButton.PerformClick();
-            Assert.True(pump(() => _messages.Count > 0 && container.Enabled));
+            Assert.True(Pump(() => _messages.Count > 0 && container.Enabled));
             Assert.Equal(UIUtils.GetLocalizedLabel("error_strong_auth_failed"), _messages.Single());
             Assert.Null(ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice));
 
-            type(container.CurrentLoginControl, "ThoLevelCode", _service.Server.LastOneTimeCode(AddInHost.Bob));
+            TypeText(container.CurrentLoginControl, "ThoLevelCode", _service.Server.LastOneTimeCode(AddInHost.Bob));
             container.ConfirmButton.PerformClick();
-            Assert.True(pump(() => dialog.IsDisposed));
+            Assert.True(Pump(() => dialog.IsDisposed));
             Assert.Equal(AddInHost.Bob, ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice).DalvovioAccount);
         }
 
@@ -177,13 +144,13 @@ namespace TaldaDor.Tests
         public void ForcedPasswordChangeSignsInWithTheNewPassword()
         {
             LoginDialog dialog = openDialog();
-            LoginPanelsContainer container = signIn(dialog, "dave@example.com", "Dave2024!");
-            Assert.True(pump(() => container.CurrentLoginView == LoginViewType.ChangePassword && container.Enabled));
+            LoginPanelsContainer container = SignIn(dialog, "dave@example.com", "Dave2024!");
+            Assert.True(Pump(() => container.CurrentLoginView == LoginViewType.ChangePassword && container.Enabled));
 
-            type(container.CurrentLoginControl, "newPassword", "Dave2025!");
-            type(container.CurrentLoginControl, "passwordConfirm", "Dave2025!");
+            TypeText(container.CurrentLoginControl, "newPassword", "Dave2025!");
+            TypeText(container.CurrentLoginControl, "passwordConfirm", "Dave2025!");
             container.ConfirmButton.PerformClick();
-            Assert.True(pump(() => dialog.IsDisposed));
+            Assert.True(Pump(() => dialog.IsDisposed));
             Assert.Equal("dave@example.com", ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice).DalvovioAccount);
             Assert.NotNull(new TaldaDor.Proxy.DalvovioRestApiProxy(_service.BaseAddress, ThisAddIn.WebApiKey)
                 .Login(new TaldaDor.Proxy.Dto.Request.LoginRequest { Username = "dave@example.com", Password = "Dave2025!" }).Token);
@@ -193,9 +160,9 @@ namespace TaldaDor.Tests
         public void LicenceRefusalIsShownAndLeavesNoSession()
         {
             LoginDialog dialog = openDialog();
-            LoginPanelsContainer container = signIn(dialog, "carol@example.com", "Carol2024!");
+            LoginPanelsContainer container = SignIn(dialog, "carol@example.com", "Carol2024!");
 
-            Assert.True(pump(() => _messages.Count > 0 && container.Enabled));
+            Assert.True(Pump(() => _messages.Count > 0 && container.Enabled));
             Assert.Equal(UIUtils.GetLocalizedLabel("error_license_required"), _messages.Single());
             Assert.Null(ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice));
             Assert.Null(stored()?.Token);
@@ -206,15 +173,15 @@ namespace TaldaDor.Tests
         public void SignOutClearsSessionAndTokenButNotAWindowsSignIn()
         {
             LoginDialog dialog = openDialog();
-            signIn(dialog, AddInHost.Alice, "Alice2024!");
-            Assert.True(pump(() => dialog.IsDisposed));
+            SignIn(dialog, AddInHost.Alice, "Alice2024!");
+            Assert.True(Pump(() => dialog.IsDisposed));
 
             // Signed in, the dialog opens on the sign-out view.
             dialog = openDialog();
-            LoginPanelsContainer container = panels(dialog);
+            LoginPanelsContainer container = Panels(dialog);
             Assert.Equal(LoginViewType.Logout, container.CurrentLoginView);
             container.ConfirmButton.PerformClick();
-            Assert.True(pump(() => dialog.IsDisposed));
+            Assert.True(Pump(() => dialog.IsDisposed));
             Assert.Null(ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice));
             Assert.Null(stored().Token);
             Assert.False(ThisAddIn.AccountsManager.GetAccount(AddInHost.Alice).Active);
