@@ -21,7 +21,6 @@ namespace TaldaDor.SecureOutlook
         private static Logger log = LogManager.GetCurrentClassLogger();
 
         private static ManualResetEvent _initialized = new ManualResetEvent(false);
-        private static SqlLiteDataAccess _dataAccess;
         private static OutlookWorker _worker;
         private static NotBlockingLoginUIContainer _loginUI;
         private static SynchronizationContext _uiContext;
@@ -70,13 +69,15 @@ namespace TaldaDor.SecureOutlook
             UIUtils.SetApplicationLocalization(CurrentLocalization);
             DefaultAccount = SettingsManager.ForceToSingleAccount != "" ? SettingsManager.ForceToSingleAccount : OutlookApplication.Session.CurrentUser.Address;
 
-            _dataAccess = new SqlLiteDataAccess(prepareStorage(Path.Combine(basePath, "outlook.db")));
-            AccountsManager = new AccountsManager(_dataAccess);
-            SessionsManager = new SessionsManager(_dataAccess);
-            SubmissionsManager = new SubmissionsManager(_dataAccess);
-            DecryptionsManager = new DecryptionManager(_dataAccess);
+            // Each manager locks only itself and runs on threads of its own (the send worker, decryptions, the
+            // UI), so each gets a connection of its own: a shared one shares its open transaction.
+            string storagePath = prepareStorage(Path.Combine(basePath, "outlook.db"));
+            AccountsManager = new AccountsManager(new SqlLiteDataAccess(storagePath));
+            SessionsManager = new SessionsManager(new SqlLiteDataAccess(storagePath));
+            SubmissionsManager = new SubmissionsManager(new SqlLiteDataAccess(storagePath));
+            DecryptionsManager = new DecryptionManager(new SqlLiteDataAccess(storagePath));
             ExpirationsManager = new ExpirationsManager();
-            ConfigurationsRegistry = new PersonalConfigurationRegistry(_dataAccess);
+            ConfigurationsRegistry = new PersonalConfigurationRegistry(new SqlLiteDataAccess(storagePath));
             _loginUI = new NotBlockingLoginUIContainer(RegistryHelper.ReadTaldaDorKey("MultiAccount", "0") == "1");
             _uiContext = new System.Windows.Forms.WindowsFormsSynchronizationContext();
 
