@@ -79,7 +79,7 @@ namespace Microsoft.Office.Tools.Outlook
         IEnumerator IEnumerable.GetEnumerator() => _list.GetEnumerator();
     }
 
-    /// <summary>A form region drawn by the add-in itself as a UserControl.</summary>
+    /// <summary>A form region drawn by the add-in itself as a UserControl; as in the host, it has its window before FormRegionShowing.</summary>
     public class FormRegionBase : UserControl, IFormRegion, IHostedRegion
     {
         private readonly OL.FormRegion _formRegion;
@@ -94,7 +94,7 @@ namespace Microsoft.Office.Tools.Outlook
         public event EventHandler FormRegionShowing;
         public event EventHandler FormRegionClosed;
 
-        Control IHostedRegion.Show() { FormRegionShowing?.Invoke(this, EventArgs.Empty); return this; }
+        Control IHostedRegion.Show() { CreateControl(); FormRegionShowing?.Invoke(this, EventArgs.Empty); return this; }
         void IHostedRegion.Closed() { FormRegionClosed?.Invoke(this, EventArgs.Empty); }
     }
 
