@@ -1,11 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Web;
 using TaldaDor.Proxy;
 using TaldaDor.Proxy.Dto;
+using TaldaDor.Proxy.Dto.Commons;
 using TaldaDor.Proxy.Dto.Request;
 using Xunit;
 
@@ -48,6 +56,39 @@ namespace TaldaDor.Tests
         static HttpWebResponse refusal(Action call)
         {
             return (HttpWebResponse)Assert.Throws<WebException>(call).Response;
+        }
+
+        /// <summary>
+        /// The query and body of the one request that call makes to a listener on a free loopback port, whose address
+        /// it is given; the listener answers reply.
+        /// </summary>
+        static Tuple<NameValueCollection, string> capture(Action<string> call, string reply)
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            var address = $"http://127.0.0.1:{((IPEndPoint)free.LocalEndpoint).Port}/";
+            free.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add(address);
+            listener.Start();
+            try
+            {
+                var asked = listener.GetContextAsync();
+                var calling = Task.Run(() => call(address));
+                Task.WaitAny(asked, calling);
+                Assert.True(asked.IsCompleted, "no request: " + calling.Exception);
+                var query = asked.Result.Request.QueryString;
+                var body = new StreamReader(asked.Result.Request.InputStream).ReadToEnd();
+                var bytes = Encoding.UTF8.GetBytes(reply);
+                asked.Result.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                asked.Result.Response.Close();
+                calling.Wait();
+                return Tuple.Create(query, body);
+            }
+            finally
+            {
+                listener.Close();
+            }
         }
 
         long send(DalvovioRestApiProxy sender, MessageRequest request)
@@ -119,6 +160,55 @@ namespace TaldaDor.Tests
             Assert.Equal("image001.png@01DA", downloaded.fileParams[ContentIdKey]);
 
             alice.RemoveAttachment(alice.UploadAttach(file).ToString());
+        }
+
+        [Fact]
+        public void BackgroundUploadAfterACancelledOneWaitsForItsId()
+        {
+            var alice = signIn("alice@example.com", "Alice2024!");
+            var uploads = new DalvovioRestApiAsyncProxy(_service.BaseAddress.TrimEnd('/'), "key", alice.Token);
+            var ended = new ManualResetEventSlim();
+            uploads.UploadCompleted += (sender, e) => ended.Set();
+            uploads.UploadAttachAsync(new AttachmentContent { content = new byte[] { 1, 2, 3 }, filename = "a.bin" });
+            uploads.Cancel();
+            Assert.True(ended.Wait(TimeSpan.FromSeconds(10)));
+
+            uploads.UploadAttachAsync(new AttachmentContent { content = new byte[] { 1, 2, 3 }, filename = "a.bin" });
+            Assert.True(uploads.WaitCompletation());
+            Assert.Equal("a.bin", alice.DownloadAttach(uploads.Result()).filename);
+        }
+
+        [Fact]
+        public void SearchTextAndFormDataWithReservedCharactersReachTheServiceWhole()
+        {
+            var text = "Q&A #1 50%";
+            var searched = capture(address => new DalvovioRestApiProxy(address, "key", "t").GetObjects(new ObjectsRequest { SearchText = text, List = "3", TabClassifiedAside = true }), "{}");
+            Assert.Equal(text, searched.Item1["text"]);
+            Assert.Equal("true", searched.Item1["TabClassifiedAside"]);
+
+            var json = "{\"Text\":\"Fish & chips, 2+2 = 100%\"}";
+            var postRequest = typeof(ApiHelper).GetMethod("PostRequest", BindingFlags.NonPublic | BindingFlags.Static);
+            var posted = capture(address => postRequest.Invoke(null, new object[] { address + "API.aspx/form", json }), "ok");
+            Assert.Equal(json, HttpUtility.ParseQueryString(posted.Item2)["data"]);
+        }
+
+        [Fact]
+        public void BadRequestIsToldApartFromAFailureWithoutAnswer()
+        {
+            var alice = signIn("alice@example.com", "Alice2024!");
+            Assert.True(alice.IsBadRequestException(Assert.Throws<WebException>(() => alice.CheckPassword("short"))));
+            var unreachable = new DalvovioRestApiProxy("http://127.0.0.1:1/API.aspx/", "key", alice.Token);
+            Assert.False(unreachable.IsBadRequestException(Assert.Throws<WebException>(() => unreachable.SendEmail(new MessageRequest { Text = "hello" }))));
+        }
+
+        [Fact]
+        public void ColourEqualsOnlyAColourWithTheSameChannels()
+        {
+            var red = new RGBAColor { R = 255, A = 255 };
+            Assert.True(red.Equals(new RGBAColor { R = 255, A = 255 }));
+            Assert.False(red.Equals(new RGBAColor { G = 255, A = 255 }));
+            Assert.False(red.Equals(null));
+            Assert.False(red.Equals("red"));
         }
     }
 }

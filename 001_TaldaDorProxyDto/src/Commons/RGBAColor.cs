@@ -22,9 +22,8 @@ namespace TaldaDor.Proxy.Dto.Commons
         /// </summary>
         public override bool Equals(object obj)
         {
-            bool equals = true;
+            bool equals = false;
             RGBAColor other = obj as RGBAColor;
-            // When obj is null or another type, equals keeps its initial true value.
             if (other != null)
             {
                 equals = this.R == other.R

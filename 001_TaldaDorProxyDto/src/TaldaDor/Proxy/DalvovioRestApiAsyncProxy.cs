@@ -37,8 +37,6 @@ namespace TaldaDor.Proxy
 
         public void UploadAttachAsync(AttachmentContent attachment)
         {
-            // _cancelled is not cleared here, so once Cancel has been called, WaitCompletation
-            // returns at once for every later upload on this instance.
             this.reset();
             var jsonContent = ApiHelper.Serialize(attachment);
             var contentBytes = Encoding.UTF8.GetBytes(jsonContent);
@@ -188,6 +186,7 @@ namespace TaldaDor.Proxy
             {
                 _currentId = -1;
                 _completed = false;
+                _cancelled = false;
                 _error = null;
             }
         }

@@ -53,8 +53,7 @@ namespace TaldaDor.Proxy
         }
 
         /// <summary>
-        /// The JSON is placed after "data=" without URL encoding, so "&amp;" or "+" in the content
-        /// will change how the form is parsed.
+        /// The JSON is URL-encoded after "data=", as a form field.
         /// </summary>
         internal static string PostRequest(string requestUri, string jsonContent)
         {
@@ -71,7 +70,7 @@ namespace TaldaDor.Proxy
             // Accept-Language.
             browser.Headers.Add("Accept-Language", Thread.CurrentThread.CurrentCulture.Name);
 
-            var data = string.Format("data={0}", jsonContent);
+            var data = string.Format("data={0}", WebUtility.UrlEncode(jsonContent));
             var bytes = Encoding.UTF8.GetBytes(data);
             browser.ContentLength = bytes.Length;
 

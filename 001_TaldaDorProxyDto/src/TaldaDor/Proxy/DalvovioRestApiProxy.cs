@@ -65,12 +65,11 @@ namespace TaldaDor.Proxy
         }
 
         /// <summary>
-        /// Throws if the exception carries no HTTP response, as with a timeout or DNS failure,
-        /// because the cast then yields null.
+        /// False when the exception carries no HTTP response, as with a timeout or DNS failure.
         /// </summary>
         public bool IsBadRequestException(WebException webEx)
         {
-            return ((HttpWebResponse)webEx.Response).StatusCode == HttpStatusCode.BadRequest;
+            return (webEx.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.BadRequest;
         }
 
         /// <summary>
@@ -363,8 +362,7 @@ namespace TaldaDor.Proxy
 
         /// <summary>
         /// A null ParentId becomes "-1000". The private key is HTML-encoded and then URL-encoded,
-        /// while the search text only passes through EscapeUriString, which leaves "&amp;" and "#"
-        /// as they are.
+        /// and the search text is URL-encoded.
         /// </summary>
         public ObjectResponse GetObjects(ObjectsRequest request)
         {
@@ -373,7 +371,7 @@ namespace TaldaDor.Proxy
             var lista = request.List;
             var listaType = request.ListType;
             var mensajePrivado = request.PersonalKey != null ? HttpUtility.UrlEncode(HttpUtility.HtmlEncode(request.PersonalKey)) : String.Empty;
-            var textBusqueda = request.SearchText != null ? Uri.EscapeUriString(request.SearchText) : string.Empty;
+            var textBusqueda = request.SearchText != null ? Uri.EscapeDataString(request.SearchText) : string.Empty;
 
             using (var client = GetClient())
             {
