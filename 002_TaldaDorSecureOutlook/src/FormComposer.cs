@@ -1488,8 +1488,8 @@ namespace TaldaDor.SecureOutlook
                     if (option.Value.selected != null)
                     {
                         shareValue.selected = new KeyValueLong();
-                        shareValue.selected.id = shareValue.selected.id;
-                        shareValue.selected.value = shareValue.selected.value;
+                        shareValue.selected.id = responseValue.selected.id;
+                        shareValue.selected.value = responseValue.selected.value;
                     }
                     share.Options.Add(option.Key, shareValue);
                 }
@@ -1893,7 +1893,7 @@ namespace TaldaDor.SecureOutlook
             // Reaching zero Outlook attachments plus zero resources means the message switches
             // back to the text template list. The template is reset so a file template is not left
             // selected for a message without files.
-            if(_mailItem.Attachments.Count + _resources.Count == 0)
+            if(_mailItem.Attachments.Count + _resources.Count == 0 && isEncryptedEmail() && hasSession())
             {
                 resetMessageSettings(true);
                 ThisAddIn.Ribbon.Invalidate();
@@ -1908,8 +1908,9 @@ namespace TaldaDor.SecureOutlook
             // the message had no attachments or resources before this add. Only that transition
             // from text to file resets the template; the template list is chosen by
             // hasAttachements. Example: one Outlook attachment already present plus two resources
-            // added gives 1 + 2 = 3, not 2, so nothing is reset.
-            if (_mailItem.Attachments.Count + _resources.Count == objectAdded)
+            // added gives 1 + 2 = 3, not 2, so nothing is reset. A mail that is not encrypted, or
+            // has no session, has no templates to reset to.
+            if (_mailItem.Attachments.Count + _resources.Count == objectAdded && isEncryptedEmail() && hasSession())
             {
                 resetMessageSettings(true);
                 ThisAddIn.Ribbon.Invalidate();

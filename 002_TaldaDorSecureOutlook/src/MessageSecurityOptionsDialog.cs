@@ -111,7 +111,7 @@ namespace TaldaDor.SecureOutlook {
             else {
                 addAccessLevelItem("0", "access_level_login_required");
                 addAccessLevelItem("2", "access_level_private_key");
-                if (EnableOnlyLoginRequired) {
+                if (!EnableOnlyLoginRequired) {
                     addAccessLevelItem("3", "access_level_no_login");
                 }
                 if (PersonalKeyAssigned) {
@@ -149,7 +149,7 @@ namespace TaldaDor.SecureOutlook {
         private void onPanelPaint(object sender, PaintEventArgs e) {
             ControlPaint.DrawBorder(
                 e.Graphics,
-                e.ClipRectangle,
+                ((Control)sender).ClientRectangle,
                 Color.LightGray,
                 1,
                 ButtonBorderStyle.Solid,

@@ -100,7 +100,7 @@ namespace TaldaDor.SecureOutlook
                 Editable = !value.check,
                 SelectedKey = value.selected != null ? value.selected.id : null,
                 SelectedValue = value.selected != null ? value.selected.value.ToString() : null,
-                Childs = convertToDomainOptions(value.options, customOptions)
+                Childs = convertToDomainOptions(value.options, new Dictionary<string, TemplateOption>())
             };
         }
 

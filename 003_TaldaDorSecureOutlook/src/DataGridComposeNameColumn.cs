@@ -48,7 +48,7 @@ namespace TaldaDor.SecureOutlook
 
             if (ci.PersonalKey == true)
             {
-                if ((ci.ItemType >= 0 || ci.ItemType < PersonalKeyItemImages.Length))
+                if (ci.ItemType >= 0)
                 {
                     // When ItemType is past the end of this array, the icon comes from
                     // NormalItemImages at PersonalKeyItemImages.Length - 1.
@@ -58,7 +58,7 @@ namespace TaldaDor.SecureOutlook
                         image = NormalItemImages[PersonalKeyItemImages.Length - 1];
                 }
             }
-            else if ((ci.ItemType >= 0 || ci.ItemType < PersonalKeyItemImages.Length))
+            else if (ci.ItemType >= 0)
             {
                 if (ci.ItemType < NormalItemImages.Length)
                     image = NormalItemImages[ci.ItemType];

@@ -9,6 +9,7 @@ using TaldaDor.Proxy.Dto.Request;
 using TaldaDor.SecureOutlook;
 using TaldaDor.SecureOutlook.Controls;
 using TaldaDor.SecureOutlook.Domain;
+using TaldaDor.SecureOutlook.Encryptor;
 using TaldaDor.SecureOutlook.Managers;
 using Xunit;
 using static TaldaDor.Tests.Forms;
@@ -75,6 +76,112 @@ namespace TaldaDor.Tests
                 Assert.False(predefined.Options["expiry"].Active);
                 Assert.True(marker.Visible);
             }
+        }
+
+        [Fact]
+        public void OptionRowsKeepTheirRequirementsWhenTheViewChanges()
+        {
+            var t = template();
+            // "Watermark" requires "Deny download", which its row then locks.
+            t.Options["denyDownload"].Editable = true;
+            t.Options["watermark"] = new TemplateOption { Id = "watermark", Label = "Watermark", Active = true, Editable = true, Required = new[] { "denyDownload" } };
+            using (var dialog = new TemplateOptionsDialogExtended { PredefinedTemplate = t, CurrentTemplate = t })
+            {
+                dialog.Show();
+                var showAll = Find<Label>(dialog, "lblShowAllOptions");
+                Func<string, TemplateOptionControl> row = id => Tree(dialog).OfType<TemplateOptionControl>().Single(r => r.TemplateOption.Id == id);
+                Assert.False(row("denyDownload").Editable);
+                typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(showAll, new object[] { EventArgs.Empty });
+                Assert.True(row("expiry").Visible);
+                Assert.False(row("denyDownload").Editable);
+            }
+
+            // A template list that holds no entry for the template: the view still changes.
+            using (var form = new Form())
+            {
+                var control = new TemplateControl { CustomizableOptions = true, ShowCustomOptions = false };
+                form.Controls.Add(control);
+                control.SetTemplate(template());
+                form.Show();
+                typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Find<Label>(control, "lblShowAllOptions"), new object[] { EventArgs.Empty });
+                Assert.True(Tree(control).OfType<TemplateOptionControl>().Single(r => r.TemplateOption.Id == "expiry").Visible);
+
+                // An option enabled in a list whose template gave no rows becomes its only row.
+                var list = new TemplateOptionListControl { Template = new Template { Id = "11", Name = "Empty", Type = TemplateType.MESSAGE } };
+                form.Controls.Add(list);
+                list.EnableOption(template().Options, "expiry");
+                Assert.True(list.Template.Options["expiry"].Active);
+            }
+        }
+
+        [Theory]
+        [InlineData("5400", "90", 0)]
+        [InlineData("172800", "2", 2)]
+        public void ExpiryPeriodLoadsBackInTheUnitItWasSavedIn(string seconds, string shown, int unit)
+        {
+            var t = template();
+            t.Options["expiry"].Active = true;
+            t.Options["expiry"].SelectedValue = seconds;
+            using (var dialog = new TemplateOptionsDialogExtended { PredefinedTemplate = t, CurrentTemplate = t })
+            {
+                dialog.Show();
+                var expiry = Tree(dialog).OfType<TemplateOptionControl>().Single(r => r.TemplateOption.Id == "expiry");
+                Assert.Equal(shown, Find<TextBox>(expiry, "txtPeriodValue").Text);
+                Assert.Equal(unit, Find<ComboBox>(expiry, "cmbPeriodType").SelectedIndex);
+                Assert.Equal(seconds, dialog.CurrentTemplate.Options["expiry"].SelectedValue);
+            }
+        }
+
+        [Theory]
+        [InlineData(true, new[] { "0", "2" })]
+        [InlineData(false, new[] { "0", "2", "3" })]
+        public void AccessLevelsOfAServerWithoutExtendedLevels(bool onlyLoginRequired, string[] levels)
+        {
+            var compatibility = typeof(ThisAddIn).GetProperty("Compatibility");
+            object before = compatibility.GetValue(null);
+            compatibility.SetValue(null, new ServerCompatibility("1.0.0", 0));
+            try
+            {
+                using (var dialog = new MessageSecurityOptionsDialog { TemplateList = new List<Template> { template() }, EnableOnlyLoginRequired = onlyLoginRequired })
+                {
+                    dialog.CurrentAccessLevel = TaldaDor.Proxy.Dto.Enums.ShareAccessType.LoginRequired;
+                    Assert.Equal(levels, Find<ComboBox>(dialog, "cmbAccessLevel").Items.Cast<ExtendedComboBoxItem>().Select(i => i.Value));
+                }
+            }
+            finally
+            {
+                compatibility.SetValue(null, before);
+            }
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void FileListPaintsAnItemOfAnUnknownType(bool personalKey)
+        {
+            var provider = new OneItemProvider(new FolderItem { Name = "odd.bin", ItemType = -1, HasPersonalKey = personalKey, Size = 10, ItemId = "1" });
+            using (var dialog = new FileSelectorDialog(null, provider))
+            {
+                dialog.Show();
+                var grid = Find<DataGridView>(dialog, "fileListView");
+                Assert.True(Pump(() => grid.Rows.Count == 1));
+                using (var bitmap = new System.Drawing.Bitmap(grid.Width, grid.Height))
+                    grid.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, grid.Width, grid.Height));
+            }
+        }
+
+        class OneItemProvider : IFolderItemsProvider
+        {
+            readonly FolderItemsProviderResult _result;
+            public OneItemProvider(FolderItem item) { _result = new FolderItemsProviderResult { FirstSet = true, Success = true, Childs = { item } }; }
+            public event EventHandler Started;
+            public event EventHandler Completed;
+            public event EventHandler<FolderItemsProviderResult> ReceivedSet;
+            public FolderItemsProviderResult LastResult() => _result;
+            public void RetrieveItems(FolderItemReference folderReference, string personalKey = null, string searchTerms = "") { }
+            public void RetrieveItemsAsync(FolderItemReference folderReference, string personalKey = null, string searchTerms = "") { }
+            public string GetFolderPersonalKeyHint(string folderId) => null;
+            public void Terminate() { }
         }
 
         [Theory]

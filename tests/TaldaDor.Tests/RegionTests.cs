@@ -188,6 +188,21 @@ namespace TaldaDor.Tests
         }
 
         [Fact]
+        public void FileAttachedInThePlainComposerTravelsWithTheMail()
+        {
+            var plain = (MailItemObject)folder(AddInHost.Alice, OlDefaultFolders.olFolderDrafts).Items.Add(OlItemType.olMailItem);
+            plain.To = AddInHost.Bob;
+            plain.Subject = "Plain with a file";
+            plain.Display(false);
+            region((InspectorWindow)_host.ActiveInspector(), "FormComposer");
+            string path = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllText(path, "plain data");
+            plain.Attachments.Add(path, null);
+            MailItemObject mail = arrival(AddInHost.Bob, plain.SendItem);
+            Assert.Equal(1, mail.Attachments.Count);
+        }
+
+        [Fact]
         public void PublicMessageReadsWithThePublicTokenWhilePrivateOnesNeedAValidSession()
         {
             InspectorWindow composer = compose(AddInHost.Alice, AddInHost.Bob, "Public notice", "<html><body>Readable without sign-in</body></html>");

@@ -21,8 +21,8 @@ namespace TaldaDor.SecureOutlook.Controls
                 // that position.
                 if ((e.State & DrawItemState.Focus) != 0 && e.Bounds.Y != 3)
                 {
-                    // This brush is created on every focused draw.
-                    Brush brush2 = new SolidBrush(SystemColors.GradientInactiveCaption);
+                    // The shared system brush, so no brush is created per draw.
+                    Brush brush2 = SystemBrushes.GradientInactiveCaption;
 
                     e.Graphics.FillRectangle(brush2, e.Bounds);
 

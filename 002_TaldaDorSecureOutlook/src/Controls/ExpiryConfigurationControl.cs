@@ -87,11 +87,11 @@ namespace TaldaDor.SecureOutlook.Controls
                 case "duration":
                     rdoPeriod.Checked = true;
                     // Throws on non-numeric text; an unknown key leaves the controls unchanged.
-                    int seconds = int.Parse(templateOption.SelectedValue);
+                    long seconds = long.Parse(templateOption.SelectedValue);
                     int periodType = getPeriodTypeFromSeconds(seconds);
                     cmbPeriodType.SelectedIndex = periodType;
-                    // Division truncates, e.g. 5400 seconds loads as 1 hour, so a value that is
-                    // not a whole number of units is not restored exactly.
+                    // The unit divides the value evenly, e.g. 5400 seconds loads as 90 minutes;
+                    // only a value that is not a whole number of minutes is truncated.
                     txtPeriodValue.Text = getPeriodValueFromSeconds(seconds, periodType).ToString();
                     break;
                 default:
@@ -109,26 +109,27 @@ namespace TaldaDor.SecureOutlook.Controls
         }
 
 
-        private int getPeriodSeconds()
+        private long getPeriodSeconds()
         {
             int[] periodMultipliers = new int[] { 60, 3600, 86400 };
             // int.Parse throws on text that is not a number, so ValidateProperties should pass
-            // first. The product can overflow int for large day counts.
-            return periodMultipliers[cmbPeriodType.SelectedIndex] * int.Parse(txtPeriodValue.Text);
+            // first. The product is taken in long, so large day counts do not overflow.
+            return (long)periodMultipliers[cmbPeriodType.SelectedIndex] * int.Parse(txtPeriodValue.Text);
         }
 
-        private int getPeriodTypeFromSeconds(int secondsValue)
+        private int getPeriodTypeFromSeconds(long secondsValue)
         {
             int[] periodMultipliers = new int[] { 60, 3600, 86400 };
             int iPeriodType = periodMultipliers.Length - 1;
-            // Picks the largest unit with at least one whole unit, falling back to minutes. For
-            // example, 7200 gives hours and 30 gives minutes, with a value of 0.
-            for (; iPeriodType > 0 && secondsValue / periodMultipliers[iPeriodType] == 0; iPeriodType--) ;
+            // Picks the largest unit with at least one whole unit that divides the value evenly,
+            // falling back to minutes. For example, 7200 gives hours, 5400 gives minutes and 30
+            // gives minutes, with a value of 0.
+            for (; iPeriodType > 0 && (secondsValue / periodMultipliers[iPeriodType] == 0 || secondsValue % periodMultipliers[iPeriodType] != 0); iPeriodType--) ;
 
             return iPeriodType;
         }
 
-        private int getPeriodValueFromSeconds(int secondsValue, int periodType)
+        private long getPeriodValueFromSeconds(long secondsValue, int periodType)
         {
             int[] periodMultipliers = new int[] { 60, 3600, 86400 };
             return secondsValue / periodMultipliers[periodType];

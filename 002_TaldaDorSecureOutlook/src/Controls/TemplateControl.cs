@@ -42,7 +42,7 @@ namespace TaldaDor.SecureOutlook.Controls
             InitializeComponent();
             this.templateOptionList.OddRowColor = Color.White;
             this.templateOptionList.EvenRowColor = Color.White;
-            this.lblShowAllOptions.Text = @UIUtils.GetContainerLocalizedLabel(this, "show_all_options");
+            this.lblShowAllOptions.Text = @UIUtils.GetContainerLocalizedLabel(this, _showAllOptions ? "show_active_options" : "show_all_options");
         }
         #endregion
         #region Propiedades
@@ -61,6 +61,7 @@ namespace TaldaDor.SecureOutlook.Controls
             set
             {
                 _showAllOptions = value;
+                this.lblShowAllOptions.Text = @UIUtils.GetContainerLocalizedLabel(this, value ? "show_active_options" : "show_all_options");
             }
         }
 
@@ -247,7 +248,7 @@ namespace TaldaDor.SecureOutlook.Controls
                     this.lblShowAllOptions.Text = @UIUtils.GetContainerLocalizedLabel(this, "show_all_options");
 
 
-                updateTemplate(this._templates[this.cmbTemplate.SelectedIndex], true);
+                updateTemplate(this.cmbTemplate.SelectedIndex >= 0 ? this._templates[this.cmbTemplate.SelectedIndex] : this._currentTemplate, true);
             }
         }
 
@@ -256,7 +257,7 @@ namespace TaldaDor.SecureOutlook.Controls
             try
             {
                 ControlPaint.DrawBorder(e.Graphics, 
-                    e.ClipRectangle, 
+                    this.pnlTemplate.ClientRectangle, 
                     Color.LightGray, 
                     1, ButtonBorderStyle.Solid, 
                     Color.LightGray, 

@@ -108,7 +108,8 @@ namespace TaldaDor.SecureOutlook.Controls
                 TemplateOption templateOption = serverOptions.ContainsKey(optionId) ? serverOptions[optionId] : null;
                 if (templateOption != null)
                 {
-                    getLastTemplateOptionControl().LastItem = false;
+                    if (getTemplateOptionControlCount() > 0)
+                        getLastTemplateOptionControl().LastItem = false;
                     var index = getTemplateOptionControlCount();
                     control = addOptionControl(index, optionId, templateOption, true);
                 }
@@ -221,8 +222,8 @@ namespace TaldaDor.SecureOutlook.Controls
         }
  
         /// <summary>
-        /// A null template is ignored. Counters are seeded only when no template was set before, so
-        /// later templates keep the counts built up so far.
+        /// A null template is ignored. Counters are seeded again for each different template, so
+        /// counts built up for an earlier template do not carry over.
         /// </summary>
         private void setTemplate(Domain.Template template)
         {
@@ -233,7 +234,7 @@ namespace TaldaDor.SecureOutlook.Controls
                     this.SelectedOptions = 0;
                 }
 
-                if (this._template == null)
+                if (template != this._template)
                 {
                     resetOptionRequiredCounters(template);
                 }
@@ -283,8 +284,8 @@ namespace TaldaDor.SecureOutlook.Controls
         }
 
         /// <summary>
-        /// Handlers are detached so cleared rows no longer call into this list. Controls.Clear
-        /// removes the rows without disposing them.
+        /// Handlers are detached so cleared rows no longer call into this list. The removed rows
+        /// are disposed.
         /// </summary>
         private void clearContents()
         {
@@ -295,8 +296,10 @@ namespace TaldaDor.SecureOutlook.Controls
                 optionControl.AfterShowProperties -= this.onAfterShowProperties;
             }
 
+            var rows = this.flowLayoutPanel.Controls.Cast<Control>().ToList();
             this.flowLayoutPanel.Height = 20;
             this.flowLayoutPanel.Controls.Clear();
+            rows.ForEach(row => row.Dispose());
         }
 
         private void updateContentSize(int width, int height)

@@ -66,7 +66,7 @@ namespace TaldaDor.SecureOutlook.Controls
         public object SelectedValue
         {
             get { return internalComboBox.SelectedValue; }
-            set { internalComboBox.SelectedItem = value; }
+            set { internalComboBox.SelectedValue = value; }
         }
 
         #endregion
@@ -125,7 +125,7 @@ namespace TaldaDor.SecureOutlook.Controls
             // A focused row is highlighted unless its top equals the scaled value 3.
             if ((e.State & DrawItemState.Focus) == DrawItemState.Focus && e.Bounds.Y != getScaledY(3))
             {
-                Brush _selectedBrush = new SolidBrush(SystemColors.GradientInactiveCaption);
+                Brush _selectedBrush = SystemBrushes.GradientInactiveCaption;
                 e.Graphics.FillRectangle(_selectedBrush, e.Bounds);
             }
             else
@@ -138,7 +138,8 @@ namespace TaldaDor.SecureOutlook.Controls
             {
                 if (!BackColor.IsEmpty)
                 {
-                    e.Graphics.FillRectangle(new SolidBrush(_item.BackColor), _imageLeft, _imageTop, _imageDimension - 2, _imageDimension - 2);
+                    using (Brush _backBrush = new SolidBrush(_item.BackColor))
+                        e.Graphics.FillRectangle(_backBrush, _imageLeft, _imageTop, _imageDimension - 2, _imageDimension - 2);
                 }
                 if ((e.State & DrawItemState.Focus) == DrawItemState.Focus && e.Bounds.Y != getScaledY(3))
                 {

@@ -61,7 +61,7 @@ namespace TaldaDor.SecureOutlook.Domain
         {
             var equals = false;
             // Two templates with null Id both hash to 0 and so go on to the field comparison.
-            if ( obj.GetHashCode() == this.GetHashCode() ) 
+            if ( obj is Template && obj.GetHashCode() == this.GetHashCode() ) 
             {
                 var that = (Template) obj;
                 equals = that.Id == this.Id 
@@ -347,7 +347,7 @@ namespace TaldaDor.SecureOutlook.Domain
         {
             bool eq = false;
         
-            if (obj.GetHashCode() == this.GetHashCode() ) 
+            if (obj is TemplateOption && obj.GetHashCode() == this.GetHashCode() ) 
             {
                 var that = obj as TemplateOption;
                 eq = that.Id == this.Id
