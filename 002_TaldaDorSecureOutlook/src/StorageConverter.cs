@@ -59,9 +59,7 @@ namespace TaldaDor.SecureOutlook
             {
                 int currentVersion = getCurrentVersion(_storagePath);
                 _logger.Debug("Recupero converter corrispondente alla versione attuale: {0}", currentVersion);
-                // The variable is always null here, so every pass takes the replace branch and the
-                // loop runs at most once.
-                IStorageVersionConverter storageConverter = null;
+                IStorageVersionConverter storageConverter = getVersionConverter(currentVersion);
                 if (storageConverter != null)
                 {
                     _logger.Debug("Individuato converter - Versione attuale: {0}, Versione finale: {1}", storageConverter.GetInitialStorageVersion(), storageConverter.GetTargetStorageVersion());

@@ -175,8 +175,8 @@ namespace TaldaDor.SecureOutlook
 		}
 
 		/// <summary>
-		/// This returns the row with the smallest CreationDate for this MailId, since the order is
-		/// ascending. The ordering compares the stored text, not parsed dates. It returns null when
+		/// This returns the row with the largest CreationDate for this MailId, since the order is
+		/// descending. The ordering compares the stored text, not parsed dates. It returns null when
 		/// there is no match.
 		/// </summary>
 		public SubmissionMailRequest GetLastSubmissionMailByMailEntryId(String mailId) {
@@ -186,7 +186,7 @@ namespace TaldaDor.SecureOutlook
 			try{
 				using(SQLiteCommand cmd = _connection.CreateCommand()) {
 					
-					cmd.CommandText = "SELECT * FROM SubmissionMailRequest WHERE MailId=@Mailid ORDER BY CreationDate LIMIT 1";
+					cmd.CommandText = "SELECT * FROM SubmissionMailRequest WHERE MailId=@Mailid ORDER BY CreationDate DESC LIMIT 1";
 					cmd.Parameters.Add(createParam(cmd, "MailId",DbType.String, mailId));
 					
 					reader = cmd.ExecuteReader();
@@ -1028,7 +1028,7 @@ namespace TaldaDor.SecureOutlook
 						PersonalConfiguration personalConfig = new PersonalConfiguration {
 							Id = (long) reader["Id"],
 							Name = (String) reader["Name"],
-							Description = (String) reader["Description"],
+							Description = reader["Description"] is DBNull?String.Empty: (String) reader["Description"],
 							IsActive = (bool) reader["IsActive"],
 							DalvovioAccount = (String) reader["DalvovioAccount"],
 							LastUpdate = (DateTime) reader["LastUpdate"],

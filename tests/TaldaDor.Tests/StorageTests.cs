@@ -33,7 +33,7 @@ namespace TaldaDor.Tests
         [Theory]
         [InlineData(5)]
         [InlineData(9)]
-        public void StorageOfAnotherVersionIsReplacedByTheEmptyV6Database(int version)
+        public void StorageOfAnOlderVersionIsUpgradedAndOfANewerOneReplaced(int version)
         {
             _data.AddAccountAssociation("alice@example.com", "alice@example.com", "token", false, "Alice", "Doe", "en");
             _data.Destroy();
@@ -55,7 +55,7 @@ namespace TaldaDor.Tests
 
             _data = new SqlLiteDataAccess(_path);
             Assert.Equal(6, _data.GetStorageVersion());
-            Assert.Empty(_data.GetAccountAssociations());
+            Assert.Equal(version < 6 ? 1 : 0, _data.GetAccountAssociations().Count);
         }
 
         [Fact]
@@ -80,6 +80,8 @@ namespace TaldaDor.Tests
 
             _data.UpdateSubmissionMailRequest(id, "ERROR", "mail-2");
             Assert.Equal("ERROR", _data.GetLastSubmissionMailByMailEntryId("mail-2").Status);
+            long newer = _data.AddSubmissionMailRequest("mail-2", "alice@example.com", "alice@example.com", "token-2", true, "ENQUEUED", false, created.AddMinutes(1));
+            Assert.Equal(newer, _data.GetLastSubmissionMailByMailEntryId("mail-2").Id);
             _data.DeleteSubmissionMailRequest(id);
             Assert.False(_data.SubmissionMailRequestExists(id));
         }
@@ -131,6 +133,10 @@ namespace TaldaDor.Tests
             Assert.Equal(3, loaded.AccessLevel);
             Assert.Equal("10", loaded.Template.Id);
             Assert.Single(_data.GetPersonalConfigurations("alice", PersonalConfigurationRegistry.TextConfigurationType, false));
+
+            config.Description = null;
+            registry.StorePersonalConfiguration(config);
+            Assert.Equal("", _data.GetPersonalConfigurations("alice", PersonalConfigurationRegistry.TextConfigurationType, false).Single().Description);
         }
     }
 }

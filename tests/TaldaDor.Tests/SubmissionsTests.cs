@@ -67,7 +67,9 @@ namespace TaldaDor.Tests
 
             SubmissionMailRequest third = _submissions.AcquireEnqueuedSubmission("U");
             Assert.Equal("secure-new", third.MailId);
-            Assert.Equal("secure-new", _submissions.AcquireEnqueuedSubmission("E").MailId);
+            // Still being processed: not handed out again, unless a new run finds it left behind.
+            Assert.Null(_submissions.AcquireEnqueuedSubmission("E"));
+            Assert.Equal("secure-new", new SubmissionsManager(_data).AcquireEnqueuedSubmission("E").MailId);
             _submissions.ReleaseEnqueueSubmission(third);
             Assert.Null(_submissions.AcquireEnqueuedSubmission("E"));
         }

@@ -30,6 +30,11 @@ namespace TaldaDor.SecureOutlook.Managers
         /// </summary>
         private Dictionary<string, MessageListener> _listeners;
 
+        /// <summary>
+        /// Richieste consegnate e non ancora rilasciate in questa esecuzione
+        /// </summary>
+        private HashSet<long> _acquired;
+
         #endregion
 
         #region Dependencies 
@@ -46,6 +51,7 @@ namespace TaldaDor.SecureOutlook.Managers
             this._dataAccess = dataAcccess;
             this._objLock = new object();
             this._listeners = new Dictionary<string, MessageListener>();
+            this._acquired = new HashSet<long>();
 
         }
 
@@ -171,6 +177,7 @@ namespace TaldaDor.SecureOutlook.Managers
             catch(Exception ex)
             {
                 this.log.Error(ex, "Errore durante il recupero dell'ultima richiesta di sottomissione email per mailEntryId {0}", mailId);
+                this._dataAccess.Rollback();
                 throw ex;
             }
 
@@ -282,9 +289,11 @@ namespace TaldaDor.SecureOutlook.Managers
                 {
                     this._dataAccess.StartTransaction();
                     // DEQUEUD requests are included so that a request left in that state, for
-                    // example after a crash, is picked up again.
+                    // example after a crash, is picked up again; one handed out and not yet
+                    // released in this run is still being processed and is skipped.
                     List<SubmissionMailRequest> allrequests = this._dataAccess.GetSubmissionMailRequests("DEQUEUD");
                     allrequests.AddRange(this._dataAccess.GetSubmissionMailRequests("ENQUEUED"));
+                    allrequests.RemoveAll(x => this._acquired.Contains(x.Id));
 
                     // A null priorityMessageType throws here. Any value other than E or U gives no
                     // preference. The preferred group is used only when it is not empty; otherwise
@@ -326,8 +335,6 @@ namespace TaldaDor.SecureOutlook.Managers
                         //Imposto la richiesta in stato dequeued per non processare il messaggio in concomitanza
                         if (message.Status != "DEQUEUD")
                         {
-                            // Marking the request DEQUEUD inside the same transaction keeps other
-                            // callers from taking it concurrently.
                             message.Status = "DEQUEUD";
                             this._dataAccess.UpdateSubmissionMailRequest(message.Id, "DEQUEUD", message.MailId);
                             
@@ -337,6 +344,8 @@ namespace TaldaDor.SecureOutlook.Managers
                     }
 
                     this._dataAccess.Commit();
+                    if (message != null)
+                        this._acquired.Add(message.Id);
                 }
             }
             catch (Exception ex)
@@ -379,6 +388,7 @@ namespace TaldaDor.SecureOutlook.Managers
                         this._dataAccess.ClearSubmissionMailRequestProperties(message.Id);
                     }
                     this._dataAccess.Commit();
+                    this._acquired.Remove(message.Id);
 
                     this.log.Debug("Richiesta di sottomissione rilasciata: {0}", message.Id);
                 }
