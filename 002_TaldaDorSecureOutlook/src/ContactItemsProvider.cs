@@ -70,6 +70,7 @@ namespace TaldaDor.SecureOutlook
             if (contact != null)
             {
                 result = contact.MobileTelephoneNumber;
+                Utils.ReleaseCOMObject(ref contact);
             }
             return result;
         }

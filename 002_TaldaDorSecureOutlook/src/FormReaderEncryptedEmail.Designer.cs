@@ -117,7 +117,7 @@ namespace TaldaDor.SecureOutlook
             this.message.CausesValidation = false;
             this.message.Name = "message";
             this.message.ScriptErrorsSuppressed = true;
-            this.message.Url = new System.Uri("about:black", System.UriKind.Absolute);
+            this.message.Url = new System.Uri("about:blank", System.UriKind.Absolute);
             this.message.WebBrowserShortcutsEnabled = false;
             // 
             // FormReaderEncryptedEmail

@@ -78,12 +78,14 @@ namespace TaldaDor.SecureOutlook
                     using (MailItemProxy mailItem = getMailItem())
                     {
                         Outlook.MailItem newMessage = null;
+                        string encryptedBody = null;
+                        string encryptedSubject = null;
 
                         try
                         {
                             log.Debug("Modifica temporanea del messaggio originale. Imposta contenuto NON CIFRATO");
-                            var encryptedBody = mailItem.HTMLBody;
-                            var encryptedSubject = mailItem.Subject;
+                            encryptedBody = mailItem.HTMLBody;
+                            encryptedSubject = mailItem.Subject;
                             mailItem.HTMLBody = message.DocumentText;
                             mailItem.Subject = lblSubjectValue.Text;  //restore unencrypted Subject
 
@@ -136,6 +138,7 @@ namespace TaldaDor.SecureOutlook
                         catch (Exception ex)
                         {
                             log.Error(ex, "Errore durante creazione risposta messaggio");
+                            restoreEncryptedContent(mailItem, encryptedBody, encryptedSubject);
                         }
                         finally
                         {
@@ -163,6 +166,19 @@ namespace TaldaDor.SecureOutlook
             catch (Exception ex)
             {
                 log.Error(ex, "Errore durante chiusura email originale");
+            }
+        }
+
+        /// <summary>
+        /// Puts back the encrypted content that a failed reply or forward replaced with the decrypted one.
+        /// </summary>
+        private void restoreEncryptedContent(MailItemProxy mailItem, string encryptedBody, string encryptedSubject)
+        {
+            if (encryptedBody != null)
+            {
+                mailItem.HTMLBody = encryptedBody;
+                mailItem.Subject = encryptedSubject;
+                saveMailItem(mailItem);
             }
         }
 
@@ -203,12 +219,14 @@ namespace TaldaDor.SecureOutlook
                     using (MailItemProxy mailItem = getMailItem())
                     {
                         Outlook.MailItem newMessage = null;
+                        string encryptedBody = null;
+                        string encryptedSubject = null;
 
                         try
                         {
                             log.Debug("Modifica temporanea del messaggio originale. Imposta contenuto NON CIFRATO");
-                            var encryptedBody = mailItem.HTMLBody;
-                            var encryptedSubject = mailItem.Subject;
+                            encryptedBody = mailItem.HTMLBody;
+                            encryptedSubject = mailItem.Subject;
                             mailItem.HTMLBody = message.DocumentText;
                             mailItem.Subject = lblSubjectValue.Text;  //restore unencrypted Subject
 
@@ -259,6 +277,7 @@ namespace TaldaDor.SecureOutlook
                         catch (Exception ex)
                         {
                             log.Error(ex, "Errore durante creazione risposta messaggio - tutti destinatari");
+                            restoreEncryptedContent(mailItem, encryptedBody, encryptedSubject);
 
                         }
                         finally
@@ -289,7 +308,7 @@ namespace TaldaDor.SecureOutlook
                 {
                     //Check attachments
 
-                    if (_encryptedEmail && _decryptedMessage.Attachments.Count > 0)
+                    if (_encryptedEmail && _decryptedMessage != null && _decryptedMessage.Attachments.Count > 0)
                     {
                         log.Info("La mail presenta allegati non è possibile effettuare inoltro");
                         MessageDialogs.ShowErrorMessage("warning_forward_message");
@@ -299,11 +318,13 @@ namespace TaldaDor.SecureOutlook
                         using (MailItemProxy mailItem = getMailItem())
                         {
                             Outlook.MailItem newMessage = null;
+                            string encryptedBody = null;
+                            string encryptedSubject = null;
                             try
                             {
                                 log.Debug("Modifica temporanea del messaggio originale. Imposta contenuto NON CIFRATO");
-                                var encryptedBody = mailItem.HTMLBody;
-                                var encryptedSubject = mailItem.Subject;
+                                encryptedBody = mailItem.HTMLBody;
+                                encryptedSubject = mailItem.Subject;
                                 mailItem.HTMLBody = message.DocumentText;
                                 mailItem.Subject = lblSubjectValue.Text;  //restore unencrypted Subject
 
@@ -356,6 +377,7 @@ namespace TaldaDor.SecureOutlook
                             catch (Exception ex)
                             {
                                 log.Error(ex, "Errore durante inoltro messaggio");
+                                restoreEncryptedContent(mailItem, encryptedBody, encryptedSubject);
 
                             }
                             finally

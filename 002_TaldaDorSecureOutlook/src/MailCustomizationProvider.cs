@@ -28,12 +28,12 @@ namespace TaldaDor.SecureOutlook
                     // prefixes appear.
                     extractBase64ImageFromMailBody(htmlBodyContent, out imageStartIndex, out imageEndIndex, out base64Image, out imageFormat);
 
-                    // The body is rewritten before the attachment is added, so the cid reference
-                    // exists even if decoding fails afterwards.
-                    updateImageTagMailBody(mailItem, htmlBodyContent, imageStartIndex, imageEndIndex, imageFormat);
+                    // The attachment is added before the body is rewritten, so an image that cannot
+                    // be decoded stays embedded in the body.
+                    createImageAttachment(mailItem, base64Image, imageFormat);
                    
 
-                    createImageAttachment(mailItem, base64Image, imageFormat);
+                    updateImageTagMailBody(mailItem, htmlBodyContent, imageStartIndex, imageEndIndex, imageFormat);
                 }
             }
             catch (System.Exception e)
@@ -46,10 +46,18 @@ namespace TaldaDor.SecureOutlook
         {
             string tempFileName = createAttachemntTempFile(base64Image, imageFormat);
 
-            Attachment att= mailItem.Attachments.Add(tempFileName, OlAttachmentType.olByValue);
-            // Sets the MAPI attachment content id to the same customLogoCid name used in the body,
-            // which links the inline image to its tag.
-            att.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/proptag/0x3712001E", "customLogoCid."+imageFormat);
+            try
+            {
+                Attachment att= mailItem.Attachments.Add(tempFileName, OlAttachmentType.olByValue);
+                // Sets the MAPI attachment content id to the same customLogoCid name used in the body,
+                // which links the inline image to its tag.
+                att.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/proptag/0x3712001E", "customLogoCid."+imageFormat);
+            }
+            finally
+            {
+                // The attachment holds its own copy of the image.
+                File.Delete(tempFileName);
+            }
         }
 
         private string createAttachemntTempFile(string base64Image, string imageFormat)
@@ -57,10 +65,12 @@ namespace TaldaDor.SecureOutlook
             byte[] imageBytes = Convert.FromBase64String(base64Image);
 
             // GetTempFileName creates an empty .tmp file; the image is written to a second path
-            // with the format appended.
-            string filePath = Path.GetTempFileName() +"."+imageFormat;
+            // with the format appended, and the empty file is deleted.
+            string placeholderPath = Path.GetTempFileName();
+            string filePath = placeholderPath +"."+imageFormat;
 
             File.WriteAllBytes(filePath, imageBytes);
+            File.Delete(placeholderPath);
             return filePath;
         }
 

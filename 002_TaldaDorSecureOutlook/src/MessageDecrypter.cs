@@ -61,11 +61,12 @@ namespace TaldaDor.SecureOutlook
         /// <param name="callback"></param>
         public void AddListener(EventHandler<DecryptionResult> callback)
         {
-            lock (this) { this.Completed += callback; }
-            // The callback is added before the completion check. If decryption already finished,
-            // the event has already fired, so the stored result is passed to the callback
-            // directly.
-            if (this.IsCompleted && callback != null)
+            bool completed;
+            // The completion check and the subscription share the lock that completed() takes, so
+            // the callback either joins the event or, if decryption already finished and the event
+            // has fired, gets the stored result directly: never both.
+            lock (this) { completed = _completed; if (!completed) this.Completed += callback; }
+            if (completed && callback != null)
             {
                 callback.Invoke(this, this.Result);
             }
@@ -254,7 +255,16 @@ namespace TaldaDor.SecureOutlook
         {
             if (Completed != null) 
             {
-                this.Completed.Invoke(this, result);
+                // A listener's failure is not a decryption failure: it must not complete the
+                // response a second time through the callers' catch blocks.
+                try
+                {
+                    this.Completed.Invoke(this, result);
+                }
+                catch (Exception ex)
+                {
+                    log.Error(ex, "Errore durante notifica risultato decifratura messageId: {0}", result.MessageId);
+                }
             } 
         }
 

@@ -699,11 +699,14 @@ namespace TaldaDor.SecureOutlook
                 // from the source.
                 target.BodyFormat = source.BodyFormat;
                 target.HTMLBody = source.HTMLBody;
-                // The To, CC and BCC strings are written after the recipient loop, so they are the
-                // last recipient values assigned.
-                target.To = source.To;
-                target.CC = source.CC;
-                target.BCC = source.BCC;
+                // The To, CC and BCC strings hold display names: they are written only when the
+                // loop copied no recipient, as writing them replaces the resolved recipients.
+                if (target.Recipients.Count == 0)
+                {
+                    target.To = source.To;
+                    target.CC = source.CC;
+                    target.BCC = source.BCC;
+                }
             }
         }
 
@@ -874,11 +877,11 @@ namespace TaldaDor.SecureOutlook
                 // Recupero account
                 account = GetAccountFromMailItem(item);
 
-                // Recupero cartella bozze
-                draftFolder = account.DeliveryStore.GetDefaultFolder(OlDefaultFolders.olFolderDrafts);
+                // Recupero cartella bozze (nessuna per uno store senza account: non è una bozza)
+                draftFolder = account != null ? account.DeliveryStore.GetDefaultFolder(OlDefaultFolders.olFolderDrafts) : null;
 
                 // Confronto indentificativi
-                if (folder.EntryID == draftFolder.EntryID)
+                if (draftFolder != null && folder.EntryID == draftFolder.EntryID)
                 {
                     result = true;
                 }

@@ -160,12 +160,12 @@ namespace TaldaDor.SecureOutlook
                         result.Success = false;
                         result.RequirePersonalKey = true;
                     }
-                }
-                else
-                {
-                    result.Success = false;
-                    result.ErrorCode = "GENERIC";
-                    result.ErrorMessage = e.Message;
+                    else
+                    {
+                        result.Success = false;
+                        result.ErrorCode = "GENERIC";
+                        result.ErrorMessage = e.Message;
+                    }
                 }
             }
             catch (Exception e)

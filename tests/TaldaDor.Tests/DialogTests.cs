@@ -294,5 +294,25 @@ namespace TaldaDor.Tests
 
             Assert.Equal(new[] { new[] { "SERVER_REQUEST", "first" }, new[] { "ACCESS", "denied" } }, shown);
         }
+
+        [Theory]
+        [InlineData("A folder whose name is far too long for the navigation bar of the file selector")]
+        [InlineData("My files", "Reports of the second quarter, as sent", "Reports of the third quarter, as sent")]
+        public void FileSelectorNavigationKeepsTheLastFoldersShownWhenTheyDoNotFit(params string[] folders)
+        {
+            using (var form = new Form { Width = 400, Height = 80 })
+            {
+                var navigation = new NavigationFolderControl { Dock = DockStyle.Fill };
+                form.Controls.Add(navigation);
+                form.Show();
+                foreach (string folder in folders)
+                    navigation.AddFolder(folder, new FolderItemReference(folder, "", ""));
+
+                List<FolderControl> shown = Tree(navigation).OfType<FolderControl>().ToList();
+                Assert.True(shown.Last().Visible);
+                if (shown.Count > 2)
+                    Assert.True(shown[shown.Count - 2].Visible);
+            }
+        }
     }
 }

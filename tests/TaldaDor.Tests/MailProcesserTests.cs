@@ -1,11 +1,13 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Microsoft.Office.Interop.Outlook;
 using TaldaDor.Proxy;
 using TaldaDor.Proxy.Dto.Request;
 using TaldaDor.SecureOutlook;
+using TaldaDor.SecureOutlook.Engine;
 using Xunit;
 
 namespace TaldaDor.Tests
@@ -96,6 +98,35 @@ namespace TaldaDor.Tests
             MailItem received = arrived(AddInHost.Bob, OlDefaultFolders.olFolderInbox, x => x.Subject == subject);
             Assert.NotNull(received);
             Assert.Contains("The figures are attached.", received.HTMLBody);
+        }
+
+        [Fact]
+        public void RequestWhoseMailCannotBeLookedUpFailsWithAWarningMail()
+        {
+            MailItem[] before = items(AddInHost.Alice, OlDefaultFolders.olFolderInbox);
+            SubmissionMailRequest request = new SubmissionMailRequest
+            {
+                MailId = "not a queue id", EmailAccount = AddInHost.Alice, DalvovioAccount = AddInHost.Alice,
+                Encryption = true, Status = "ENQUEUED", CreationDate = DateTime.Now
+            };
+
+            Assert.False(new MailProcesser(ThisAddIn.SessionsManager).SendEncryptedMail(request));
+            Assert.Equal("EXCEPTION", request.Errors.Single().Code);
+            Assert.NotNull(arrived(AddInHost.Alice, OlDefaultFolders.olFolderInbox, x => !before.Contains(x) && x.Subject.Contains("could not be sent")));
+        }
+
+        [Fact]
+        public void EmbeddedLogoBecomesAnInlineAttachmentAndLeavesNoTemporaryFile()
+        {
+            MailItem mail = OutlookHelpers.CreateMailItem(AddInHost.Alice);
+            mail.HTMLBody = "<html><body><img src=\"data:image/png;base64,iVBORw0KGgo=\"></body></html>";
+
+            new MailCustomizationProvider().CustomizeEmail(mail);
+
+            Assert.Equal("<html><body><img src=\"cid:customLogoCid.png\"></body></html>", mail.HTMLBody);
+            string written = Path.Combine(Path.GetTempPath(), mail.Attachments.Cast<Attachment>().Single().FileName);
+            Assert.False(File.Exists(written));
+            Assert.False(File.Exists(Path.ChangeExtension(written, null)));
         }
     }
 }

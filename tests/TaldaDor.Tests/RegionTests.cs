@@ -12,6 +12,7 @@ using TaldaDor.Proxy;
 using TaldaDor.Proxy.Dto.Request;
 using TaldaDor.SecureOutlook;
 using TaldaDor.SecureOutlook.Controls;
+using TaldaDor.SecureOutlook.Encryptor;
 using Xunit;
 using static TaldaDor.Tests.Forms;
 
@@ -123,6 +124,23 @@ namespace TaldaDor.Tests
             return inspector;
         }
 
+        /// <summary>Runs act while the host has no account for the mailbox: its store is one that no account delivers to.</summary>
+        void withoutAccount(string account, Action act)
+        {
+            var accounts = (List<AccountObject>)_host.Session.GetType().GetField("AccountList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_host.Session);
+            AccountObject removed = accounts.Single(a => a.SmtpAddress == account);
+            int index = accounts.IndexOf(removed);
+            accounts.Remove(removed);
+            try
+            {
+                act();
+            }
+            finally
+            {
+                accounts.Insert(index, removed);
+            }
+        }
+
         static long messageId(MailItemObject mail)
         {
             long id;
@@ -185,6 +203,8 @@ namespace TaldaDor.Tests
             }
             IFormRegion reader = region((InspectorWindow)_host.ActiveInspector(), "FormReaderUnencryptedEmail");
             Assert.Equal(mail.SentOn.ToString("g"), (string)member<OlkTextBox>(reader, "olkTextBox1").Value);
+            // A mail of a store that no account delivers to is no draft.
+            withoutAccount(AddInHost.Bob, () => Assert.False(OutlookHelpers.IsDraftEmail(mail)));
         }
 
         [Fact]
@@ -225,9 +245,14 @@ namespace TaldaDor.Tests
             read(publicMail, out reader);
             Assert.Equal("Public notice", member<Control>(reader, "lblSubjectValue").Text);
             Assert.Contains("Readable without sign-in", member<WebBrowser>(reader, "message").DocumentText);
-            read(privateMail, out reader);
+            InspectorWindow failed = read(privateMail, out reader);
             Assert.Equal("TaldaDor e-mail with errors - click for details", member<Control>(reader, "labelStatus").Text);
             Assert.DoesNotContain("Only with a session", member<WebBrowser>(reader, "message").DocumentText);
+            // The mail that could not be read is forwarded as it arrived.
+            Assert.False(failed.Ribbon.ExecuteCommand("Forward"));
+            var forward = (InspectorWindow)_host.ActiveInspector();
+            region(forward, "FormComposer");
+            Assert.Equal(messageId(privateMail), messageId(forward.Item));
         }
 
         [Fact]
@@ -296,6 +321,11 @@ namespace TaldaDor.Tests
             IFormRegion reader;
             read(mail, out reader);
             Assert.Equal(5001, member<TaldaDor.Proxy.Dto.Response.ReceivedMessage>(reader, "_decryptedMessage").Attachments.Single().Id);
+
+            // A folder that the service does not know comes back as an error.
+            var provider = new TaldaDorFolderItemsProvider(ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice));
+            provider.RetrieveItems(new FolderItemReference("7777", "", ""));
+            Assert.Equal("GENERIC", provider.LastResult().ErrorCode);
         }
 
         [Fact]

@@ -74,8 +74,7 @@ namespace TaldaDor.SecureOutlook.Engine
             catch (WebException webEx)
             {
                 // mailItem may still be null here if the failure happened before or during
-                // getMailItem. markAsUnsubmitted then operates on a null item, and any exception
-                // it raises escapes this catch.
+                // getMailItem; markAsUnsubmitted then only logs its failure.
                 markAsUnsubmitted(mailItem);
 
                 handleWebException(message, webEx);
@@ -96,9 +95,8 @@ namespace TaldaDor.SecureOutlook.Engine
             }
             finally
             {
-                // The mail item is released in every outcome, including when markAsUnsubmitted in
-                // a catch block throws. creationDate and subject were captured as plain strings
-                // earlier, so the warning email can still use them after the release.
+                // The mail item is released in every outcome. creationDate and subject were captured
+                // as plain strings earlier, so the warning email can still use them after the release.
                 Utils.ReleaseCOMObject(ref mailItem);
             }
 
@@ -122,10 +120,18 @@ namespace TaldaDor.SecureOutlook.Engine
         private void markAsUnsubmitted(MailItem mailItem)
         {
             // The "ENCRYPTED" flag is put back together with "SUBMITTED" = "0", so the queued item
-            // is again marked for encryption on a later attempt.
-            Utils.SetMailPropertyValue(mailItem, "ENCRYPTED", "Yes"); // Ripristino della proprietà "Encrypted"
-            Utils.SetMailPropertyValue(mailItem, "SUBMITTED", "0");
-            mailItem.Save();
+            // is again marked for encryption on a later attempt. A missing or deleted item is only
+            // logged, so the caller still records the error and sends the warning email.
+            try
+            {
+                Utils.SetMailPropertyValue(mailItem, "ENCRYPTED", "Yes"); // Ripristino della proprietà "Encrypted"
+                Utils.SetMailPropertyValue(mailItem, "SUBMITTED", "0");
+                mailItem.Save();
+            }
+            catch (Exception ex)
+            {
+                log.Error(ex, "Impossibile ripristinare lo stato della mail non inviata");
+            }
         }
 
         /// <summary>
@@ -274,6 +280,7 @@ namespace TaldaDor.SecureOutlook.Engine
         private void submitToMailserver(MailItem mailItem, SubmissionMailRequest message)
         {
             Account account = null;
+            MailItem mailCopy = null;
             try
             {
                 // recupero outlook objects
@@ -286,9 +293,9 @@ namespace TaldaDor.SecureOutlook.Engine
                 if (OutlookHelpers.IsPreviewedEmail(mailItem))
                 {   // Il messaggio è in preview: la modifica del body non ha effetto fino a quando è in preview: occorre sostituire la mail esistente con una nuova (senza cambiare il subject)
                     log.Warn("Mail attuale in preview: creazione nuova email per sostituzione (in preview Outlook non aggiorna il messaggio)");
-                    // The copy returned here is a new COM object. Only the caller's reference to
-                    // the original is released in the caller's finally block.
-                    mailItem = replaceMailWithCopy(mailItem, message.EmailAccount);
+                    // The copy returned here is a new COM object, released in the finally block
+                    // below; the caller's reference to the original is released by the caller.
+                    mailItem = mailCopy = replaceMailWithCopy(mailItem, message.EmailAccount);
                 }
 
                 account = OutlookHelpers.GetOutlookAccount(message.EmailAccount);
@@ -322,6 +329,7 @@ namespace TaldaDor.SecureOutlook.Engine
             }
             finally
             {
+                Utils.ReleaseCOMObject(ref mailCopy);
                 Utils.ReleaseCOMObject(ref account);
             }
         }

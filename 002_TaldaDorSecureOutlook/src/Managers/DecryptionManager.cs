@@ -87,8 +87,11 @@ namespace TaldaDor.SecureOutlook.Managers
 
 
             MessageDecrypter decrypter = new MessageDecrypter( this._messagesCache, request);
-            // Added without taking the lock that the listener methods use on this list.
-            this._decryptors.Add(decrypter);
+            // Added under the lock that the listener methods use on this list.
+            lock (this)
+            {
+                this._decryptors.Add(decrypter);
+            }
         }
 
         /// <summary>

@@ -122,7 +122,9 @@ namespace TaldaDor.SecureOutlook.Encryptor
             // Never removes the first entry; with one or no entries nothing happens.
             if (flowLayoutPanel.Controls.Count >= 2)
             {
+                Control removed = flowLayoutPanel.Controls[flowLayoutPanel.Controls.Count - 1];
                 flowLayoutPanel.Controls.RemoveAt(flowLayoutPanel.Controls.Count - 1);
+                removed.Dispose();
             }
         }
 
@@ -179,7 +181,9 @@ namespace TaldaDor.SecureOutlook.Encryptor
                 {
                     // RemoveAt shifts later controls down, so the same index is removed again
                     // until the list ends there.
+                    Control removed = flowLayoutPanel.Controls[targetControlIndex];
                     flowLayoutPanel.Controls.RemoveAt(targetControlIndex);
+                    removed.Dispose();
                 }
             }
             flowLayoutPanel.ResumeLayout();
@@ -195,13 +199,15 @@ namespace TaldaDor.SecureOutlook.Encryptor
             if (getTotalsControlsWidth(0) > flowLayoutPanel.Width)
             {
                 int usedSpace = resizeLastFoldersControls();
+                // usedSpace already counts the last two folders (the last one only, with one or two
+                // entries), so the others start before them.
                 if (flowLayoutPanel.Controls.Count > 2)
                 {
-                    showHideAnotherControls(flowLayoutPanel.Controls.Count - 2, usedSpace);
+                    showHideAnotherControls(flowLayoutPanel.Controls.Count - 3, usedSpace);
                 }
                 else
                 {
-                    showHideAnotherControls(flowLayoutPanel.Controls.Count - 1, usedSpace);
+                    showHideAnotherControls(flowLayoutPanel.Controls.Count - 2, usedSpace);
                 }
             }
             else
