@@ -89,6 +89,13 @@ namespace TaldaDor.Tests
 
             SqlLiteDataAccess storage = new SqlLiteDataAccess(Path.Combine(AddInHost.BasePath, "outlook.db"));
             Assert.Equal(6, storage.GetStorageVersion());
+            // a stored association of a mailbox the host doesn't list is read twice whole
+            storage.AddAccountAssociation("carol@example.com", "carol@example.com", null, false, "Carol", "Free", "en");
+            ThisAddIn.AccountsManager.GetAccount("carol@example.com");
+            AccountAssociation carol = ThisAddIn.AccountsManager.GetAccount("carol@example.com");
+            Assert.Equal(new[] { "Carol", "Free", "en" }, new[] { carol.FirstName, carol.LastName, carol.Language });
+            storage.DeleteAccountAssociation("carol@example.com");
+            ThisAddIn.AccountsManager.RefreshAccounts();
             storage.Destroy();
 
             NLog.LogManager.Flush();

@@ -84,9 +84,10 @@ namespace TaldaDor.SecureOutlook.Controls
             {
                 this.SuspendLayout();
                 List<AccountAssociation> containersToDisplay;
+                // An index past the last page (a shorter list or a bigger page) shows the last page.
+                pageIndex = PageIndex = Math.Min(pageIndex, Math.Max(accounts.Count - 1, 0) / pageSize);
                 // With 12 accounts and a page size of 5: index 1 gives 7, capped to 5; index 2
-                // gives 2. An index past the last page gives a negative count, and GetRange
-                // throws.
+                // gives 2.
                 int numberOfContainersToDisplay = accounts.Count - (pageIndex * pageSize);
                 if (numberOfContainersToDisplay > pageSize)
                 {

@@ -83,7 +83,6 @@ namespace TaldaDor.SecureOutlook.Controls
                 lblTaldaDorAccount.Font = new Font(lblTaldaDorAccount.Font, FontStyle.Bold | FontStyle.Italic);
                 lblTaldaDorAccount.ForeColor = Color.DarkGray;
             }
-            // Replaces a connecting icon but leaves _connecting set.
             setActive(account.Active);
         }
 
@@ -109,7 +108,10 @@ namespace TaldaDor.SecureOutlook.Controls
         private void setActive(bool active)
         {
             _active = active;
-            if (active)
+            // The connecting icon stays until connecting mode ends.
+            if (_connecting)
+                imgUserStatus.Image = Resources.Connecting;
+            else if (active)
                 imgUserStatus.Image = Resources.Connected;
             else
                 imgUserStatus.Image = Resources.Disconnected;
@@ -141,10 +143,8 @@ namespace TaldaDor.SecureOutlook.Controls
             base.Refresh();
 
 
-            // Icon is rebuilt from _active alone, so a connecting icon is replaced even while
-            // ConnectingMode stays true.
             this.BackColor = _selected ? SelectedBackColor : NormalBackColor;
-            imgUserStatus.Image = _active ? Resources.Connected : Resources.Disconnected;
+            imgUserStatus.Image = _connecting ? Resources.Connecting : _active ? Resources.Connected : Resources.Disconnected;
         }
 
         private void onControlClick(object sender, System.EventArgs e)

@@ -158,6 +158,7 @@ namespace TaldaDor.SecureOutlook.Managers
                 {
                     this.log.Error(ex, "Errore durante rimozione account {0}", emailAccount);
                     this._dataAccess.Rollback();
+                    throw ex;
                 }
             }
         }
@@ -206,14 +207,16 @@ namespace TaldaDor.SecureOutlook.Managers
             }
             else
             {
-                // A copy is stored instead of the caller's object; FirstName, LastName, Language
-                // and DisplayName are not copied.
+                // A copy is stored instead of the caller's object; DisplayName is not copied.
                 AccountAssociation association = new AccountAssociation();
                 association.EMailAccount = account.EMailAccount;
                 association.TaldaDorAccount = account.TaldaDorAccount;
                 association.Token = account.Token;
                 association.Active = account.Active;
                 association.SingleSignOn = account.SingleSignOn;
+                association.FirstName = account.FirstName;
+                association.LastName = account.LastName;
+                association.Language = account.Language;
 
                 this._accounts.Add(account.EMailAccount, association);
             }
@@ -347,9 +350,8 @@ namespace TaldaDor.SecureOutlook.Managers
 
                     if(refreshedAccount != null)
                     {
-                        // The indexer throws KeyNotFoundException when the address is stored but
-                        // not cached, so the null check below never sees a missing key.
-                        AccountAssociation accountToRefresh = this._accounts[emailAccount];
+                        // Null when the address is stored but not cached.
+                        AccountAssociation accountToRefresh = this.loadAccountFromCache(emailAccount);
 
                         if (accountToRefresh != null)
                         {

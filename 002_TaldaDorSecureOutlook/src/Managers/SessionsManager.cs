@@ -171,14 +171,13 @@ namespace TaldaDor.SecureOutlook.Managers
                 // server later.
                 bool requireValidation = retrieveSessionInfo(proxy, account, ref accountData, ref messageTemplates, ref fileTemplates, useCache);
                 session = new SessionInfo(proxy.Token, account.EMailAccount, accountData, messageTemplates, fileTemplates, false, false);
-                // The session is stored before the account fields are set, so it stays in the
-                // dictionary even if a later step throws.
-                setSession(account.EMailAccount, session);
 
-                // Throws if the account data is null or UseSingleSignOn has no value.
+                // Throws if the account data is null or UseSingleSignOn has no value, before the
+                // session is stored.
                 account.SingleSignOn = accountData.UseSingleSignOn.Value;
                 account.Active = true;
                 account.TaldaDorAccount = accountData.Username;
+                setSession(account.EMailAccount, session);
 
                 session.RequireValidation = requireValidation;
 
@@ -310,6 +309,9 @@ namespace TaldaDor.SecureOutlook.Managers
                 // Account data and templates are null at this point, so both are always fetched
                 // from the server.
                 retrieveAccountInfoFromServer(proxy, ref accountData, ref messageTemplates, ref fileTemplates);
+                // A failed fetch leaves the session as it was, still to be validated.
+                if (accountData == null || messageTemplates == null)
+                    throw new Exception("Informazioni account non recuperate dal server");
 
                 // The final false clears the validation flag, so the next call returns early.
                 session.Update(accountData, messageTemplates, fileTemplates, false);
