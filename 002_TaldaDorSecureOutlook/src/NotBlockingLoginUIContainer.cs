@@ -54,6 +54,7 @@ namespace TaldaDor.SecureOutlook
                 }
                 setLoginRequestProperties(requiredAccount, dialogCloseAction);
                 showLoginDialog();
+                _suspended = false;
             }
         }
 
@@ -206,7 +207,8 @@ namespace TaldaDor.SecureOutlook
             {
 
                 // The close action is still attached here, so closing this way also runs
-                // closeAction and the caller's close action.
+                // closeAction and the caller's close action, a suspended dialog included.
+                this._suspended = false;
                 this._dialogForm.Close();
                 this._dialogForm = null;
                 this.setLoginDialogVisible(false);

@@ -12,10 +12,10 @@ namespace TaldaDor.SecureOutlook
     public class UIUtils
     {
         [DllImport("user32", EntryPoint = "EnableWindow")]
-        public static extern long EnableWindow(long hwnd, long fEnable);
+        public static extern bool EnableWindow(IntPtr hwnd, bool fEnable);
 
         [DllImport("user32", EntryPoint = "SetActiveWindow")]
-        public static extern long SetActiveWindow(long hwnd);
+        public static extern IntPtr SetActiveWindow(IntPtr hwnd);
 
         /// <summary>
         /// Never throws. A missing resource or any exception yields labelId itself, so the UI shows
@@ -127,9 +127,9 @@ namespace TaldaDor.SecureOutlook
                 });
             }
 
-            // Shows the placeholder immediately, which also initializes Tag before the first focus
-            // event casts it.
-            TextBoxShowPlaceHolder(container, textField, placeholderKey, passwordChar);
+            // Shows the placeholder immediately, in clear as after focus loss, which also
+            // initializes Tag before the first focus event casts it.
+            TextBoxShowPlaceHolder(container, textField, placeholderKey, '\0');
         }
 
         public static void TextBoxShowPlaceHolder(Control container, TextBox textField, string placeholderKey, char? passwordChar = null)

@@ -8,6 +8,8 @@ using TaldaDor.Proxy;
 using TaldaDor.Proxy.Dto.Request;
 using TaldaDor.SecureOutlook;
 using TaldaDor.SecureOutlook.Controls;
+using TaldaDor.SecureOutlook.Dialogs;
+using TaldaDor.SecureOutlook.Encryptor;
 using TaldaDor.SecureOutlook.Domain;
 using TaldaDor.SecureOutlook.Encryptor;
 using TaldaDor.SecureOutlook.Managers;
@@ -209,6 +211,8 @@ namespace TaldaDor.Tests
                         error.Close();
                         return;
                     }
+                    // The confirmation's placeholder shows in clear.
+                    Assert.Equal('\0', Find<TextBox>(form, "PrivateKeyConfirm").PasswordChar);
                     TypeText(form, "PrivateKey", key);
                     TypeText(form, "PrivateKeyConfirm", confirm);
                     TypeText(form, "PrivateKeyHint", hint);
@@ -231,6 +235,53 @@ namespace TaldaDor.Tests
                 }
             }
         }
+        /// <summary>Enter pressed and released in the control, its messages handled as the message loop does.</summary>
+        static void pressEnter(Control control)
+        {
+            foreach (int message in new[] { 0x100, 0x101 }) // WM_KEYDOWN, WM_KEYUP
+            {
+                System.Windows.Forms.Message m = System.Windows.Forms.Message.Create(control.Handle, message, (IntPtr)Keys.Return, IntPtr.Zero);
+                if (!control.PreProcessMessage(ref m))
+                    typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { m });
+            }
+        }
+
+        [Fact]
+        public void EnterInTheFileSearchBoxSearchesAndARememberedConfirmationIsYes()
+        {
+            var settings = new SettingsManager { WebApiEndPoint = _service.BaseAddress };
+            typeof(ThisAddIn).GetProperty("SettingsManager").SetValue(null, settings);
+            var login = new DalvovioRestApiProxy(_service.BaseAddress, settings.WebApiKey)
+                .Login(new LoginRequest { Username = "alice@example.com", Password = "Alice2024!" });
+            var session = new SessionInfo(login.Token, "alice@example.com", login.Account, null, null, false, false);
+            var provider = new TaldaDorFolderItemsProvider(session);
+            provider.RetrieveItems(new FolderItemReference(), null, "");
+
+            using (var dialog = new FileSelectorDialog(session, provider))
+            {
+                bool searched = false;
+                WithDialogs(() => dialog.ShowDialog(), form =>
+                {
+                    var files = Find<DataGridView>(form, "fileListView");
+                    Assert.Equal(2, files.Rows.Count);
+                    files.Rows[0].Selected = true;
+                    Click(form, "btnToggleSearch");
+                    var search = Find<TextBox>(form, "txtSearchTerms");
+                    search.Text = "report";
+                    search.Focus();
+                    pressEnter(search);
+                    searched = Pump(() => files.Rows.Count == 1, 10);
+                    form.Close();
+                });
+                Assert.True(searched);
+                Assert.NotEqual(DialogResult.OK, dialog.DialogResult);
+            }
+
+            RegistryHelper.WriteTaldaDorKey("TestRememberedConfirmation", "1");
+            Assert.Equal(DialogResult.Yes, MessageDialogs.ShowConfirmDialog("title", "logout_active_requests_message", "TestRememberedConfirmation"));
+            RegistryHelper.WriteTaldaDorKey("TestRememberedConfirmation", "0");
+        }
+
         [Fact]
         public void PhoneNumbersFollowTheNumberRules()
         {

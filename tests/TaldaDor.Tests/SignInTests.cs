@@ -186,9 +186,53 @@ namespace TaldaDor.Tests
             Assert.Null(stored().Token);
             Assert.False(ThisAddIn.AccountsManager.GetAccount(AddInHost.Alice).Active);
 
-            ThisAddIn.SessionsManager.CreateSessionWithKerberosAuthentication(ThisAddIn.AccountsManager.GetAccount(AddInHost.Alice));
+            AccountAssociation alice = ThisAddIn.AccountsManager.GetAccount(AddInHost.Alice);
+            ThisAddIn.SessionsManager.CreateSessionWithKerberosAuthentication(alice);
             ThisAddIn.Logout();
             Assert.NotNull(ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice));
+
+            // Nor does the sign-out view (of a stored association that a start signed in with Windows), even when the
+            // user agrees to leave queued mail behind.
+            alice.Token = ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice).Token;
+            var queued = new SubmissionMailRequest
+            {
+                MailId = "queued", EmailAccount = AddInHost.Alice, DalvovioAccount = alice.TaldaDorAccount, AuthToken = "token",
+                Encryption = true, Status = "DEQUEUD", CreationDate = DateTime.Now, AccessType = "0"
+            };
+            ThisAddIn.SubmissionsManager.AddSubmissionRequest(queued);
+            _messageCloser.Stop();
+            dialog = openDialog();
+            container = Panels(dialog);
+            bool completed = false;
+            container.LoginOperationCompleted += (s, a) => completed = true;
+            WithDialogs(() =>
+            {
+                container.ConfirmAction();
+                Assert.True(Pump(() => completed));
+            }, form => Click(form, "btnConfirm"));
+            ThisAddIn.SubmissionsManager.ReleaseEnqueueSubmission(queued);
+            Assert.NotNull(ThisAddIn.SessionsManager.GetSessionByEmailAccount(AddInHost.Alice));
+        }
+
+        [Fact]
+        public void ALoginDialogReplacedOrClosedWhileSuspendedRunsItsCloseAction()
+        {
+            // Suspended by a composer, then replaced by the composer's own sign-in request.
+            bool closed = false;
+            ThisAddIn.Login();
+            ThisAddIn.SuspendLoginDialog();
+            ThisAddIn.Login(AddInHost.Alice, () => closed = true);
+            Application.OpenForms.OfType<LoginDialog>().Single(f => f.Visible).Close();
+            Assert.True(closed);
+            Assert.False(ThisAddIn.IsLoginDialogVisible());
+
+            var loginUI = new NotBlockingLoginUIContainer(false);
+            closed = false;
+            loginUI.OpenLoginDialog(null, () => closed = true);
+            loginUI.SuspendLoginDialog();
+            loginUI.CloseLoginDialog();
+            Assert.True(closed);
+            Assert.False(loginUI.IsLoginDialogSuspended());
         }
     }
 

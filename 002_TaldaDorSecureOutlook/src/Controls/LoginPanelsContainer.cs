@@ -464,11 +464,9 @@ namespace TaldaDor.SecureOutlook.Controls
                 proceed = false;
             }
 
-            if (_SubmissionsManager.HasActiveRequests(CurrentAccount.TaldaDorAccount))
+            if (proceed && _SubmissionsManager.HasActiveRequests(CurrentAccount.TaldaDorAccount))
             {
                 log.Info("Sono presenti delle richieste in corso: richiesto intervento utente");
-                // An active-request prompt can override the LogoutDisabled refusal above, since
-                // proceed is reassigned from the user's answer.
                 proceed = (MessageDialogs.ShowConfirmDialog("logout_active_requests_title", "logout_active_requests_message") == DialogResult.Yes);
                 if (proceed)
                 {

@@ -193,10 +193,10 @@ namespace TaldaDor.SecureOutlook.Controls
         {
             // The inspector window is enabled only around the modal Display call. It is then
             // disabled again and the parent form enabled, in that order.
-            UIUtils.EnableWindow(InspectorHandle, 1);
+            UIUtils.EnableWindow(new IntPtr(InspectorHandle), true);
             ((Outlook._ContactItem)item).Display(true);
-            UIUtils.EnableWindow(InspectorHandle, 0);
-            UIUtils.EnableWindow(this.ParentForm.Handle.ToInt64(), 1);
+            UIUtils.EnableWindow(new IntPtr(InspectorHandle), false);
+            UIUtils.EnableWindow(this.ParentForm.Handle, true);
         }
        
         private void updatePhoneNumber(string phoneNumber)

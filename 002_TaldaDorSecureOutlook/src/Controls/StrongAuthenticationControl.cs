@@ -11,6 +11,7 @@ namespace TaldaDor.SecureOutlook.Controls
     {
         private SessionInfo _sessionInfo;
         private Timer _timer;
+        private bool _smsAuthMode;
 
         /// <summary>
         /// Initializes e new instance of the <see ref="StrongAuthenticationControl"/>.
@@ -35,7 +36,8 @@ namespace TaldaDor.SecureOutlook.Controls
         /// </summary>
         ~StrongAuthenticationControl()
         {
-            // The timer is released here because the designer's Dispose does not know about it.
+            // The timer is released here, or on Disposed, because the designer's Dispose does not
+            // know about it.
             if (_timer != null)
             {
                 _timer.Dispose();
@@ -73,6 +75,7 @@ namespace TaldaDor.SecureOutlook.Controls
             // Only SMS codes can be resent, so the link is shown just in SMS mode; both header
             // labels get the same text so either header shows the right hint.
             Resend.Visible = active;
+            _smsAuthMode = active;
 
             if (active)
             {
@@ -88,9 +91,8 @@ namespace TaldaDor.SecureOutlook.Controls
 
         private bool getSmsAuthMode()
         {
-            // SMS mode has no field of its own: the visibility of the resend link is the stored
-            // state, so anything that hides or shows Resend also changes SmsAuthMode.
-            return Resend.Visible;
+            // Kept in a field: Resend.Visible reads false while the control is not shown.
+            return _smsAuthMode;
         }
 
         /// <inheritdoc />
@@ -233,6 +235,7 @@ namespace TaldaDor.SecureOutlook.Controls
                 // settings change has no effect on this control.
                 _timer.Interval = ThisAddIn.SettingsManager.OtpResendInterval * 1000; //setting value is in seconds
                 _timer.Tick += onTimerTick;
+                Disposed += (s, e) => _timer.Dispose();
             }
             _timer.Start();
         }

@@ -69,12 +69,11 @@ namespace TaldaDor.SecureOutlook.Dialogs{
             confirmDialog.Button1Text = UIUtils.GetLocalizedLabel("Yes");
             confirmDialog.Button2Text = UIUtils.GetLocalizedLabel("No");
             confirmDialog.StartPosition = owner == null ? FormStartPosition.CenterScreen : FormStartPosition.CenterParent;
-            // When the user has earlier chosen to remember the answer, no dialog is shown and OK
-            // is returned rather than Yes, so callers checking for Yes treat a remembered choice
-            // as No.
+            // When the user has earlier chosen to remember the answer, no dialog is shown and the
+            // remembered answer, Yes (it is stored only on confirm), is returned.
             if (confirmDialog.HasRememberOptionActived())
             {
-                return DialogResult.OK;
+                return DialogResult.Yes;
             }
             return confirmDialog.ShowDialog(owner);
             

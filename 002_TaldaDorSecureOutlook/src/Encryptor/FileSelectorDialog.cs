@@ -131,8 +131,8 @@ namespace TaldaDor.SecureOutlook.Encryptor
                     if (result.Success)
                     {
                         // Remembers the key that just worked so later fetches without a fresh
-                        // prompt reuse it.
-                        _lastSuccessPersonalKey = _currentPersonalKey;
+                        // prompt reuse it; without a typed key the remembered one was sent.
+                        _lastSuccessPersonalKey = _currentPersonalKey ?? _lastSuccessPersonalKey;
 
                         if (_searchTerms != null)
                         {
@@ -296,6 +296,12 @@ namespace TaldaDor.SecureOutlook.Encryptor
         /// </summary>
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
+            // Enter in the search box is left to its KeyUp, which runs the search, and does not
+            // press the accept button.
+            if (keyData == Keys.Return && txtSearchTerms.Focused)
+            {
+                return true;
+            }
             // Enter confirms only when rows are selected. Otherwise it goes to the base handling.
             if (keyData == Keys.Return && hasItemsSelected())
             {
