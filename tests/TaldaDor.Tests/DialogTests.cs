@@ -9,7 +9,6 @@ using TaldaDor.Proxy.Dto.Request;
 using TaldaDor.SecureOutlook;
 using TaldaDor.SecureOutlook.Controls;
 using TaldaDor.SecureOutlook.Dialogs;
-using TaldaDor.SecureOutlook.Encryptor;
 using TaldaDor.SecureOutlook.Domain;
 using TaldaDor.SecureOutlook.Encryptor;
 using TaldaDor.SecureOutlook.Managers;
@@ -54,8 +53,7 @@ namespace TaldaDor.Tests
                 {
                     var rows = Tree(form).OfType<TemplateOptionControl>().ToList();
                     Assert.Equal(new[] { "denyDownload" }, rows.Where(r => r.Visible).Select(r => r.TemplateOption.Id));
-                    typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
-                        .Invoke(Find<Label>(form, "lblShowAllOptions"), new object[] { EventArgs.Empty });
+                    ClickLabel(form, "lblShowAllOptions");
                     rows = Tree(form).OfType<TemplateOptionControl>().ToList();
                     var expiry = rows.Single(r => r.TemplateOption.Id == "expiry");
                     Assert.False(rows.Single(r => r.TemplateOption.Id == "denyDownload").Editable);
@@ -90,10 +88,9 @@ namespace TaldaDor.Tests
             using (var dialog = new TemplateOptionsDialogExtended { PredefinedTemplate = t, CurrentTemplate = t })
             {
                 dialog.Show();
-                var showAll = Find<Label>(dialog, "lblShowAllOptions");
                 Func<string, TemplateOptionControl> row = id => Tree(dialog).OfType<TemplateOptionControl>().Single(r => r.TemplateOption.Id == id);
                 Assert.False(row("denyDownload").Editable);
-                typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(showAll, new object[] { EventArgs.Empty });
+                ClickLabel(dialog, "lblShowAllOptions");
                 Assert.True(row("expiry").Visible);
                 Assert.False(row("denyDownload").Editable);
             }
@@ -105,7 +102,7 @@ namespace TaldaDor.Tests
                 form.Controls.Add(control);
                 control.SetTemplate(template());
                 form.Show();
-                typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Find<Label>(control, "lblShowAllOptions"), new object[] { EventArgs.Empty });
+                ClickLabel(control, "lblShowAllOptions");
                 Assert.True(Tree(control).OfType<TemplateOptionControl>().Single(r => r.TemplateOption.Id == "expiry").Visible);
 
                 // An option enabled in a list whose template gave no rows becomes its only row.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -77,6 +78,12 @@ namespace TaldaDor.Tests
         public static void Click(Control parent, string button)
         {
             Find<Button>(parent, button).PerformClick();
+        }
+
+        /// <summary>A click on a label, which has no PerformClick.</summary>
+        public static void ClickLabel(Control parent, string label)
+        {
+            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Find<Label>(parent, label), new object[] { EventArgs.Empty });
         }
 
         public static void TypeText(Control parent, string name, string text)

@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -64,10 +63,7 @@ namespace TaldaDor.Tests
         /// </summary>
         static Tuple<NameValueCollection, string> capture(Action<string> call, string reply)
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            var address = $"http://127.0.0.1:{((IPEndPoint)free.LocalEndpoint).Port}/";
-            free.Stop();
+            var address = $"http://127.0.0.1:{ServiceFixture.FreePort()}/";
             var listener = new HttpListener();
             listener.Prefixes.Add(address);
             listener.Start();

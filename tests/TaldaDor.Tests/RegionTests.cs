@@ -369,8 +369,7 @@ namespace TaldaDor.Tests
                     Click(form, "btnConfirm");
                     return;
                 }
-                typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(Find<Label>(form, "lblShowAllOptions"), new object[] { EventArgs.Empty });
+                ClickLabel(form, "lblShowAllOptions");
                 var expiry = Tree(form).OfType<TemplateOptionControl>().Single(r => r.TemplateOption.Id == "expiry");
                 expiry.Selected = true;
                 expiry.ShowCustomProperties();

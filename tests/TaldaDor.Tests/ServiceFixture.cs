@@ -16,16 +16,22 @@ namespace TaldaDor.Tests
     {
         public ServiceFixture()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-
+            Port = FreePort();
             Server = new StubServer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json"));
             Server.Start(Port);
         }
 
         public int Port { get; }
+
+        /// <summary>A loopback port that nothing listens on.</summary>
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
 
         /// <summary>Base address for DalvovioRestApiProxy and the add-in's registry value Url.</summary>
         public string BaseAddress => $"http://127.0.0.1:{Port}/API.aspx/";

@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using TaldaDor.Proxy;
 using TaldaDor.Proxy.Dto.Request;
@@ -83,10 +82,7 @@ namespace TaldaDor.Tests
 
             public Relay(ServiceFixture service, Func<string, bool> fail)
             {
-                var free = new TcpListener(IPAddress.Loopback, 0);
-                free.Start();
-                int port = ((IPEndPoint)free.LocalEndpoint).Port;
-                free.Stop();
+                int port = ServiceFixture.FreePort();
                 _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
                 _listener.Start();
                 new Thread(() => serve(service, fail)) { IsBackground = true }.Start();

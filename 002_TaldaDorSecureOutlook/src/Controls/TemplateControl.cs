@@ -42,7 +42,7 @@ namespace TaldaDor.SecureOutlook.Controls
             InitializeComponent();
             this.templateOptionList.OddRowColor = Color.White;
             this.templateOptionList.EvenRowColor = Color.White;
-            this.lblShowAllOptions.Text = @UIUtils.GetContainerLocalizedLabel(this, _showAllOptions ? "show_active_options" : "show_all_options");
+            this.ShowCustomOptions = _showAllOptions;
         }
         #endregion
         #region Propiedades
@@ -240,12 +240,7 @@ namespace TaldaDor.SecureOutlook.Controls
             var errorMessages = new List<string>();
             if (this.templateOptionList.Validate(errorMessages))
             {
-                _showAllOptions = !_showAllOptions;
-
-                if (_showAllOptions)
-                    this.lblShowAllOptions.Text = @UIUtils.GetContainerLocalizedLabel(this, "show_active_options");
-                else
-                    this.lblShowAllOptions.Text = @UIUtils.GetContainerLocalizedLabel(this, "show_all_options");
+                this.ShowCustomOptions = !_showAllOptions;
 
 
                 updateTemplate(this.cmbTemplate.SelectedIndex >= 0 ? this._templates[this.cmbTemplate.SelectedIndex] : this._currentTemplate, true);
