@@ -164,8 +164,8 @@ namespace TaldaDor.Proxy
         {
             using (var client = GetClient())
             {
-                var encondedRequest = new ResendOtpRequest { Username = userName, Password = password };
-                RestApiHelper.Post(client, "auth/resendotp", encondedRequest, this.TraceAll);
+                var request = new ResendOtpRequest { Username = userName, Password = password };
+                RestApiHelper.Post(client, "auth/resendotp", request, this.TraceAll);
             }
         }
 
@@ -192,8 +192,8 @@ namespace TaldaDor.Proxy
         {
             using (var client = GetClient())
             {
-                var encodedRequest = new CheckPasswordRequest { Password = password };
-                RestApiHelper.Post(client, @"account/checkPassword", encodedRequest, this.TraceAll);
+                var request = new CheckPasswordRequest { Password = password };
+                RestApiHelper.Post(client, @"account/checkPassword", request, this.TraceAll);
             }
         }
 
@@ -370,7 +370,7 @@ namespace TaldaDor.Proxy
             var folderId = Uri.EscapeUriString(request.ParentId == null ? "-1000" : request.ParentId);
             var lista = request.List;
             var listaType = request.ListType;
-            var mensajePrivado = request.PersonalKey != null ? HttpUtility.UrlEncode(HttpUtility.HtmlEncode(request.PersonalKey)) : String.Empty;
+            var privateKey = request.PersonalKey != null ? HttpUtility.UrlEncode(HttpUtility.HtmlEncode(request.PersonalKey)) : String.Empty;
             var textBusqueda = request.SearchText != null ? Uri.EscapeDataString(request.SearchText) : string.Empty;
 
             using (var client = GetClient())
@@ -378,9 +378,9 @@ namespace TaldaDor.Proxy
                 // list appears here even when empty; when it is non-empty it is added a second
                 // time, as List, further on.
                 var resource = $"object?FolderId={folderId}&list={lista}&listType={listaType}";
-                if (!string.IsNullOrEmpty(mensajePrivado))
+                if (!string.IsNullOrEmpty(privateKey))
                 {
-                    resource += $"&privateKey={mensajePrivado}";
+                    resource += $"&privateKey={privateKey}";
                 }
                 if (!string.IsNullOrEmpty(textBusqueda))
                 {
