@@ -3,11 +3,6 @@ using Microsoft.Office.Interop.Outlook;
 using System;
 using System.Web;
 
-namespace TaldaDor.SecureOutlook
-{
-
-}
-
 namespace TaldaDor.SecureOutlook.Encryptor
 {
 
