@@ -57,7 +57,7 @@ namespace TaldaDor.SecureOutlook
                 _parentDalvovioMessageId = context.ParentMessageId;
                 _parentEmailEntryId = context.ParentEmailEntryId;
                 _parentEmailStoreId = context.ParentEmailStoreId;
-                string queueId = Utils.GetMailPropertyValue(_mailItem, "DRAFTGUID");
+                string queueId = Utils.GetMailPropertyValue(_mailItem, SubmissionMailRequestProps.PROP_DRAFT_GUID);
                 _submissionRequest = context.SubmissionRequest ?? (queueId != null ? ThisAddIn.SubmissionsManager.GetLastSubmissionByMailEntryId(queueId) : null);
 
                 _mailItem.Write += onMailSaving;

@@ -1,7 +1,9 @@
 using TaldaDor.Proxy.Dto.Commons;
+using TaldaDor.Proxy.Dto.Enums;
 using TaldaDor.SecureOutlook.Dialogs;
 using TaldaDor.SecureOutlook.Domain;
 using TaldaDor.SecureOutlook.Encryptor;
+using TaldaDor.SecureOutlook.Managers;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Tools.Outlook;
 using Newtonsoft.Json;
@@ -178,7 +180,7 @@ namespace TaldaDor.SecureOutlook
         {
             try
             {
-                string mailMapiStatusAttributeValue = Utils.GetMailPropertyValue(_mailItem, "SUBMITTED");
+                string mailMapiStatusAttributeValue = Utils.GetMailPropertyValue(_mailItem, SubmissionMailRequestProps.PROP_SUBMITTED_EMAIL);
 
 
                 // The SUBMITTED property is written as "0" on a save when it is missing or "0".
@@ -187,7 +189,7 @@ namespace TaldaDor.SecureOutlook
                 // never overwritten here.
                 if (mailMapiStatusAttributeValue == null || mailMapiStatusAttributeValue == "0")
                 {
-                    Utils.SetMailPropertyValue(_mailItem, "SUBMITTED", "0");
+                    Utils.SetMailPropertyValue(_mailItem, SubmissionMailRequestProps.PROP_SUBMITTED_EMAIL, "0");
                 }
 
             }
@@ -319,9 +321,9 @@ namespace TaldaDor.SecureOutlook
         {
             if (hasAttachements())
             {
-                return "FILE";
+                return PersonalConfigurationRegistry.FileConfigurationType;
             }
-            return "TEXT";
+            return PersonalConfigurationRegistry.TextConfigurationType;
         }
 
         private bool configurationExists()
@@ -334,7 +336,7 @@ namespace TaldaDor.SecureOutlook
             if (ThisAddIn.SettingsManager.UseLastMessageSettings)
             {
                 string type = getConfigurationType();
-                string name = "#BBLastConfiguration";
+                string name = PersonalConfigurationRegistry.LastConfigurationName;
 
 
                 PersonalConfiguration config = ThisAddIn.ConfigurationsRegistry.LoadPersonalConfiguration(_currentSession.DalvovioAccount, name, type);
@@ -351,7 +353,7 @@ namespace TaldaDor.SecureOutlook
         private void createConfiguration()
         {
             string type = getConfigurationType();
-            string name = "#BBLastConfiguration";
+            string name = PersonalConfigurationRegistry.LastConfigurationName;
             _personalConfiguration = new PersonalConfiguration()
             {
                 Name = name,
@@ -451,7 +453,7 @@ namespace TaldaDor.SecureOutlook
                     // When the personal key cannot exist on its own, access level 2 needs a key.
                     // Choosing it in the interactive dialog without a key forces the key dialog,
                     // and cancelling that dialog cancels the send.
-                    if (_currentAccess == 2.ToString() && !HasPersonalKey())
+                    if (_currentAccess == ((int)ShareAccessType.PrivateKey).ToString() && !HasPersonalKey())
                     {
                         if (showPersonalKeyDialog())
                         {
@@ -471,14 +473,14 @@ namespace TaldaDor.SecureOutlook
         #region modifiche a email inviata
         private void markEmailAsSubmitted()
         {
-            Utils.SetMailPropertyValue(_mailItem, "SUBMITTED", "1");
+            Utils.SetMailPropertyValue(_mailItem, SubmissionMailRequestProps.PROP_SUBMITTED_EMAIL, "1");
         }
 
         #endregion
         #region mail api
         private void generateMailQueueID()
         {
-            string mailItemQueueId = Utils.GetMailPropertyValue(_mailItem, "DRAFTGUID");
+            string mailItemQueueId = Utils.GetMailPropertyValue(_mailItem, SubmissionMailRequestProps.PROP_DRAFT_GUID);
 
             // The queue id is generated only once per item and stored on the mail as DRAFTGUID. A
             // later send of the same item reuses it, and generateSubmissionRequest reads it back
@@ -486,7 +488,7 @@ namespace TaldaDor.SecureOutlook
             if (mailItemQueueId == null)
             {
                 mailItemQueueId = QueueItemIdUtils.GenerateMailItemQueueId(getSendingAddress());
-                Utils.SetMailPropertyValue(_mailItem, "DRAFTGUID", mailItemQueueId);
+                Utils.SetMailPropertyValue(_mailItem, SubmissionMailRequestProps.PROP_DRAFT_GUID, mailItemQueueId);
             }
         }
         #endregion
@@ -647,13 +649,13 @@ namespace TaldaDor.SecureOutlook
             {
                 // Only access level 5 needs recipient phone numbers, and only when extended access
                 // levels are supported.
-                if (_currentAccess == 5.ToString())
+                if (_currentAccess == ((int)ShareAccessType.PinSMS).ToString())
                 {
                     try
                     {
                         TaldaDor.Proxy.Dto.Request.MessageRequest request = new TaldaDor.Proxy.Dto.Request.MessageRequest();
                         request.Recipients = convertMailRecipients(_mailItem.Recipients);
-                        request.Access = (TaldaDor.Proxy.Dto.Enums.ShareAccessType)Int32.Parse(_currentAccess);
+                        request.Access = (ShareAccessType)Int32.Parse(_currentAccess);
                         // OnlyCheckPhone asks the service to validate the recipients without
                         // sending anything, so subject and text are left empty.
                         request.OnlyCheckPhone = true;
@@ -728,7 +730,7 @@ namespace TaldaDor.SecureOutlook
         {
             // Access levels 3, 4 and 5 count as public sharing. They require a personal key only
             // when the session permission PublicSharingRequiredPK is set.
-            return _currentAccess == 3.ToString() || _currentAccess == 4.ToString() || _currentAccess == 5.ToString();
+            return _currentAccess == ((int)ShareAccessType.NoLogin).ToString() || _currentAccess == ((int)ShareAccessType.PinMail).ToString() || _currentAccess == ((int)ShareAccessType.PinSMS).ToString();
 
         }
 
@@ -1049,7 +1051,7 @@ namespace TaldaDor.SecureOutlook
 
             // A message whose queued request ended in ERROR reopens with its saved resources,
             // settings and errors, and the error bar is shown.
-            if(_submissionRequest != null && _submissionRequest.Status == "ERROR")
+            if(_submissionRequest != null && _submissionRequest.Status == SubmissionMailRequestStatus.ERROR)
             {
                 loadMessageFromSubmissionRequest(_submissionRequest);
                 switchToErrorMode();
@@ -1065,7 +1067,7 @@ namespace TaldaDor.SecureOutlook
         {
             // New means the SUBMITTED property has never been written. Any value, "0" or "1",
             // marks an item that has been saved or submitted before.
-            return Utils.GetMailPropertyValue(mailItem, "SUBMITTED") == null;
+            return Utils.GetMailPropertyValue(mailItem, SubmissionMailRequestProps.PROP_SUBMITTED_EMAIL) == null;
         }
 
         private bool isEncryptedEmail()
@@ -1087,12 +1089,12 @@ namespace TaldaDor.SecureOutlook
 
             // The settings are restored from a failed request's stored properties.
             // PERSONAL_KEY_HINT is read only when a key was stored.
-            _currentAccess = request.GetProperty("MESSAGE_ACCESS");
+            _currentAccess = request.GetProperty(SubmissionMailRequestProps.PROP_ACCESS);
             _currentTemplate = _submissionRequest.Template;
-            if(request.GetProperty("PERSONAL_KEY") != null)
+            if(request.GetProperty(SubmissionMailRequestProps.PROP_PERSONAL_KEY) != null)
             {
-                _personalKey = request.GetProperty("PERSONAL_KEY");
-                _personalkeyHint = request.GetProperty("PERSONAL_KEY_HINT");
+                _personalKey = request.GetProperty(SubmissionMailRequestProps.PROP_PERSONAL_KEY);
+                _personalkeyHint = request.GetProperty(SubmissionMailRequestProps.PROP_PERSONAL_KEY_HINT);
             }
             // The errors are replaced, not appended, so that reopening the same failed request
             // does not duplicate them.
@@ -1148,10 +1150,10 @@ namespace TaldaDor.SecureOutlook
 
             // A new request is built on every send and replaces any earlier one, including an
             // ERROR one that was loaded.
-            if (_submissionRequest != null && _submissionRequest.Status == "ERROR")
+            if (_submissionRequest != null && _submissionRequest.Status == SubmissionMailRequestStatus.ERROR)
                 ThisAddIn.SubmissionsManager.RemoveSubmissionRequest(_submissionRequest.Id);
             _submissionRequest = new SubmissionMailRequest();
-            _submissionRequest.MailId = Utils.GetMailPropertyValue(_mailItem, "DRAFTGUID");
+            _submissionRequest.MailId = Utils.GetMailPropertyValue(_mailItem, SubmissionMailRequestProps.PROP_DRAFT_GUID);
             if (_encryptedEmail)
             {
                 _submissionRequest.ParentMessageId = _parentDalvovioMessageId;
@@ -1169,7 +1171,7 @@ namespace TaldaDor.SecureOutlook
 
             }
             _submissionRequest.Encryption = _encryptedEmail;
-            _submissionRequest.Status = "ENQUEUED";
+            _submissionRequest.Status = SubmissionMailRequestStatus.ENQUEUED;
 
 
             if (_encryptedEmail)
@@ -1179,14 +1181,14 @@ namespace TaldaDor.SecureOutlook
                 string phonesNumbers = JsonConvert.SerializeObject(_accountNumbers);
 
                 _submissionRequest.HasAttachments = hasAttachements();
-                _submissionRequest.SetProperty("MESSAGE_ACCESS", _currentAccess);
-                _submissionRequest.SetProperty("PHONE_NUMBERS", phonesNumbers);
+                _submissionRequest.SetProperty(SubmissionMailRequestProps.PROP_ACCESS, _currentAccess);
+                _submissionRequest.SetProperty(SubmissionMailRequestProps.PROP_PHONE_NUMBERS, phonesNumbers);
 
                 _submissionRequest.Template = _currentTemplate;
                 if (_personalKey != null)
                 {
-                    _submissionRequest.SetProperty("PERSONAL_KEY", _personalKey);
-                    _submissionRequest.SetProperty("PERSONAL_KEY_HINT", _personalkeyHint);
+                    _submissionRequest.SetProperty(SubmissionMailRequestProps.PROP_PERSONAL_KEY, _personalKey);
+                    _submissionRequest.SetProperty(SubmissionMailRequestProps.PROP_PERSONAL_KEY_HINT, _personalkeyHint);
                 }
 
                 _submissionRequest.Attachments = getSubmissionAttachments();
@@ -1283,22 +1285,22 @@ namespace TaldaDor.SecureOutlook
             List<AccessType> types = new List<AccessType>();
             if (ThisAddIn.Compatibility.HasExtendedAccessLevels)
             {
-                types.Add(createAccessType((TaldaDor.Proxy.Dto.Enums.ShareAccessType)4));
-                types.Add(createAccessType((TaldaDor.Proxy.Dto.Enums.ShareAccessType)0));
-                types.Add(createAccessType((TaldaDor.Proxy.Dto.Enums.ShareAccessType)5));
-                types.Add(createAccessType((TaldaDor.Proxy.Dto.Enums.ShareAccessType)3));
+                types.Add(createAccessType(ShareAccessType.PinMail));
+                types.Add(createAccessType(ShareAccessType.LoginRequired));
+                types.Add(createAccessType(ShareAccessType.PinSMS));
+                types.Add(createAccessType(ShareAccessType.NoLogin));
             }
             else
             {
-                types.Add(createAccessType((TaldaDor.Proxy.Dto.Enums.ShareAccessType)0));
-                types.Add(createAccessType((TaldaDor.Proxy.Dto.Enums.ShareAccessType)2));
-                types.Add(createAccessType((TaldaDor.Proxy.Dto.Enums.ShareAccessType)3));
+                types.Add(createAccessType(ShareAccessType.LoginRequired));
+                types.Add(createAccessType(ShareAccessType.PrivateKey));
+                types.Add(createAccessType(ShareAccessType.NoLogin));
             }
 
             return types;
         }
 
-        private AccessType createAccessType(TaldaDor.Proxy.Dto.Enums.ShareAccessType accessType)
+        private AccessType createAccessType(ShareAccessType accessType)
         {
             // The access type Id is the enum's integer value as a string, for example "3".
             // _currentAccess and the stored settings use the same form and are parsed back with
@@ -1323,7 +1325,7 @@ namespace TaldaDor.SecureOutlook
             {
                 // When the session allows only login-required sharing, the predefined access is
                 // level 0. It is null if level 0 is not in the list.
-                accessType = _accessTypes.Where(x => x.Id == 0.ToString()).FirstOrDefault();
+                accessType = _accessTypes.Where(x => x.Id == ((int)ShareAccessType.LoginRequired).ToString()).FirstOrDefault();
 
             }
             else
@@ -1350,7 +1352,7 @@ namespace TaldaDor.SecureOutlook
         {
             // Level 2 is applied only if the user sets a key. Otherwise the previous level is
             // kept, and the ribbon is refreshed either way so it shows the unchanged selection.
-            if (selectedId == 2.ToString())
+            if (selectedId == ((int)ShareAccessType.PrivateKey).ToString())
             {
                 if (changePersonalKey())
                 {
@@ -1423,7 +1425,7 @@ namespace TaldaDor.SecureOutlook
                 dialog.CurrentTemplate = _currentTemplate;
                 dialog.EnableOnlyLoginRequired = hasOnlyLoginRequired();
                 dialog.PersonalKeyAssigned = HasPersonalKey();
-                dialog.CurrentAccessLevel = (TaldaDor.Proxy.Dto.Enums.ShareAccessType)Int32.Parse(_currentAccess);
+                dialog.CurrentAccessLevel = (ShareAccessType)Int32.Parse(_currentAccess);
                 if (dialog.ShowDialog() == DialogResult.OK)
                 {
                     _currentTemplate = dialog.CurrentTemplate;
@@ -1433,7 +1435,7 @@ namespace TaldaDor.SecureOutlook
                     // clears both the key and the hint.
                     if (!ThisAddIn.Compatibility.SupportStandAlonePersonalKey && HasPersonalKey())
                     {
-                        if(_currentAccess != 2.ToString())
+                        if(_currentAccess != ((int)ShareAccessType.PrivateKey).ToString())
                         {
                             resetPersonalKey();
                         }
@@ -1555,7 +1557,7 @@ namespace TaldaDor.SecureOutlook
                     _personalkeyHint = null;
                     // Removing the key when it is tied to the level also drops the access level to
                     // 0.
-                    _currentAccess = 0.ToString();
+                    _currentAccess = ((int)ShareAccessType.LoginRequired).ToString();
                 }
             }
 			else
@@ -1585,7 +1587,7 @@ namespace TaldaDor.SecureOutlook
                         _personalKey = pkDialog.PersonalKey;
                         _personalkeyHint = pkDialog.PersonalKeyHint;
                         // Assigning a key when it is tied to the level also sets access level 2.
-                        _currentAccess = 2.ToString();
+                        _currentAccess = ((int)ShareAccessType.PrivateKey).ToString();
                     }
                 }
             }

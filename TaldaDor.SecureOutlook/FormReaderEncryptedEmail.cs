@@ -411,7 +411,7 @@ namespace TaldaDor.SecureOutlook
                 OutlookHelpers.CopyMailItem(original, draft);
 
                 string queueId = QueueItemIdUtils.GenerateMailItemQueueId(emailAccount);
-                Utils.SetMailPropertyValue(draft, "DRAFTGUID", queueId);
+                Utils.SetMailPropertyValue(draft, SubmissionMailRequestProps.PROP_DRAFT_GUID, queueId);
             }
             catch (Exception ex)
             {
@@ -879,10 +879,10 @@ namespace TaldaDor.SecureOutlook
             string mode = ThisAddIn.SettingsManager.FormReaderCleanHtmlMode;
             switch (mode)
             {
-                case "1":
+                case Constants.FORM_READER_CLEAN_HTML_SIMPLE:
                     return cleanHtmlSimpleMode(htmlBody);
 
-                case "2":
+                case Constants.FORM_READER_CLEAN_HTML_DRASTIC:
                     return cleanHtmlDrasticMode(htmlBody);
             }
             return htmlBody;

@@ -84,7 +84,7 @@ namespace TaldaDor.SecureOutlook
                             // Identificazione mail item
                             mailItemFromDraftFolder = item as MailItem;
 
-                            if (mailItemFromDraftFolder != null && Utils.GetMailPropertyValue(mailItemFromDraftFolder, "DRAFTGUID") == emailId)
+                            if (mailItemFromDraftFolder != null && Utils.GetMailPropertyValue(mailItemFromDraftFolder, SubmissionMailRequestProps.PROP_DRAFT_GUID) == emailId)
                             {
                                 mailItem = mailItemFromDraftFolder;
                                 break;

@@ -113,19 +113,19 @@ namespace TaldaDor.SecureOutlook.Engine
 
         private void markAsSubmitted(MailItem mailItem)
         {
-            Utils.SetMailPropertyValue(mailItem, "SUBMITTED", "1");
+            Utils.SetMailPropertyValue(mailItem, SubmissionMailRequestProps.PROP_SUBMITTED_EMAIL, "1");
             mailItem.Save();
         }
 
         private void markAsUnsubmitted(MailItem mailItem)
         {
-            // The "ENCRYPTED" flag is put back together with "SUBMITTED" = "0", so the queued item
+            // The "ENCRYPTED" flag is put back together with SubmissionMailRequestProps.PROP_SUBMITTED_EMAIL = "0", so the queued item
             // is again marked for encryption on a later attempt. A missing or deleted item is only
             // logged, so the caller still records the error and sends the warning email.
             try
             {
-                Utils.SetMailPropertyValue(mailItem, "ENCRYPTED", "Yes"); // Ripristino della proprietà "Encrypted"
-                Utils.SetMailPropertyValue(mailItem, "SUBMITTED", "0");
+                Utils.SetMailPropertyValue(mailItem, SubmissionMailRequestProps.PROP_ENCRYPTED, "Yes"); // Ripristino della proprietà "Encrypted"
+                Utils.SetMailPropertyValue(mailItem, SubmissionMailRequestProps.PROP_SUBMITTED_EMAIL, "0");
                 mailItem.Save();
             }
             catch (Exception ex)
@@ -428,9 +428,9 @@ namespace TaldaDor.SecureOutlook.Engine
             // one failed send can report several of them.
             message.Errors.Add(new MessageError(errCode, UIUtils.GetLocalizedLabel(errMessage, errParameters)));
 
-            if (message.Status != "ERROR")
+            if (message.Status != SubmissionMailRequestStatus.ERROR)
             {
-                message.Status = "ERROR";
+                message.Status = SubmissionMailRequestStatus.ERROR;
             }
         }
 
@@ -592,7 +592,7 @@ namespace TaldaDor.SecureOutlook.Engine
         private Dictionary<string, string> getMessageAccountsNumbers(SubmissionMailRequest message)
         {
             Dictionary<string, string> result = null;
-            var buff = message.GetProperty("PHONE_NUMBERS");
+            var buff = message.GetProperty(SubmissionMailRequestProps.PROP_PHONE_NUMBERS);
             if (buff != null)
             {
                 // When "PHONE_NUMBERS" is absent, the result is null and the request is sent with
@@ -684,7 +684,7 @@ namespace TaldaDor.SecureOutlook.Engine
         {
             // This throws if the "MESSAGE_ACCESS" property is missing or is not an integer. The
             // parsed number is cast to ShareAccessType without checking that it is in range.
-            ShareAccessType msgAccess = (ShareAccessType)Int32.Parse(message.GetProperty("MESSAGE_ACCESS"));
+            ShareAccessType msgAccess = (ShareAccessType)Int32.Parse(message.GetProperty(SubmissionMailRequestProps.PROP_ACCESS));
 
             return msgAccess;
         }

@@ -279,7 +279,7 @@ namespace TaldaDor.SecureOutlook.Managers
 
         public string KerberosAuthentication
         {
-            get  { return getProperty(KEY_KERBEROS_AUTH, "0"); }
+            get  { return getProperty(KEY_KERBEROS_AUTH, Constants.KERBEROS_AUTH_INACTIVE); }
             set { setProperty(KEY_KERBEROS_AUTH, value); }
         }
 
@@ -543,7 +543,7 @@ namespace TaldaDor.SecureOutlook.Managers
         {
             get
             {
-                return getProperty(KEY_FORM_READER_CLEAN_HTML_MODE, "1");
+                return getProperty(KEY_FORM_READER_CLEAN_HTML_MODE, Constants.FORM_READER_CLEAN_HTML_SIMPLE);
             }
             set
             {

@@ -78,7 +78,7 @@ namespace TaldaDor.SecureOutlook.Managers
                     this._dataAccess.StartTransaction();
                     // Counts only ENQUEUED requests; requests already in DEQUEUD state do not
                     // count.
-                    requests = this._dataAccess.GetSubmissionMailRequestsCount("ENQUEUED") > 0;
+                    requests = this._dataAccess.GetSubmissionMailRequestsCount(SubmissionMailRequestStatus.ENQUEUED) > 0;
                     this._dataAccess.Commit();
                     
                 }
@@ -291,8 +291,8 @@ namespace TaldaDor.SecureOutlook.Managers
                     // DEQUEUD requests are included so that a request left in that state, for
                     // example after a crash, is picked up again; one handed out and not yet
                     // released in this run is still being processed and is skipped.
-                    List<SubmissionMailRequest> allrequests = this._dataAccess.GetSubmissionMailRequests("DEQUEUD");
-                    allrequests.AddRange(this._dataAccess.GetSubmissionMailRequests("ENQUEUED"));
+                    List<SubmissionMailRequest> allrequests = this._dataAccess.GetSubmissionMailRequests(SubmissionMailRequestStatus.DEQUEUED);
+                    allrequests.AddRange(this._dataAccess.GetSubmissionMailRequests(SubmissionMailRequestStatus.ENQUEUED));
                     allrequests.RemoveAll(x => this._acquired.Contains(x.Id));
 
                     // A null priorityMessageType throws here. Any value other than E or U gives no
@@ -333,10 +333,10 @@ namespace TaldaDor.SecureOutlook.Managers
                         log.Debug("Individuata richiesta ID: {0} in stato: {1}", message.Id ,message.Status);
 
                         //Imposto la richiesta in stato dequeued per non processare il messaggio in concomitanza
-                        if (message.Status != "DEQUEUD")
+                        if (message.Status != SubmissionMailRequestStatus.DEQUEUED)
                         {
-                            message.Status = "DEQUEUD";
-                            this._dataAccess.UpdateSubmissionMailRequest(message.Id, "DEQUEUD", message.MailId);
+                            message.Status = SubmissionMailRequestStatus.DEQUEUED;
+                            this._dataAccess.UpdateSubmissionMailRequest(message.Id, SubmissionMailRequestStatus.DEQUEUED, message.MailId);
                             
                         }
 
@@ -371,9 +371,9 @@ namespace TaldaDor.SecureOutlook.Managers
                 {
                     this.log.Debug("Rilascio richiesta di sottomissione email requestId: {0} con status: {1}",message.Id, message.Status);
                     this._dataAccess.StartTransaction();
-                    if (message.Status == "ERROR")
+                    if (message.Status == SubmissionMailRequestStatus.ERROR)
                     {
-                        this._dataAccess.UpdateSubmissionMailRequest(message.Id, "ERROR", message.MailId);
+                        this._dataAccess.UpdateSubmissionMailRequest(message.Id, SubmissionMailRequestStatus.ERROR, message.MailId);
                         this._dataAccess.ClearSubmissionMailRequestErrors(message.Id);
 
                         //Ri-memorizzo nel file system gli errori
