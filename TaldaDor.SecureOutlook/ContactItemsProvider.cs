@@ -63,10 +63,10 @@ namespace TaldaDor.SecureOutlook
             }
         }
 
-        public string GetPhoneNumber(string phoneNumberContact)
+        public string GetPhoneNumber(string emailAddress)
         {
             string result = null;
-            var contact = this.GetContactFromEmailAddress(phoneNumberContact);
+            var contact = this.GetContactFromEmailAddress(emailAddress);
             if (contact != null)
             {
                 result = contact.MobileTelephoneNumber;

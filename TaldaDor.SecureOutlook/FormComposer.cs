@@ -1418,8 +1418,7 @@ namespace TaldaDor.SecureOutlook
                 // still replaced before the dialog opens.
                 checkTemplateExistance(_currentTemplate.Id, "error_send_mail_template_not_coherent", !sendingMessage);
 
-                IMessageOptionsDialog dialog = null;
-                dialog = createMessageOptionsDialog(ThisAddIn.SettingsManager.UseOldMessageOptionsDialog);
+                IMessageOptionsDialog dialog = createMessageOptionsDialog(ThisAddIn.SettingsManager.UseOldMessageOptionsDialog);
 
                 dialog.TemplateList = getCurrentSessionTemplates();
                 dialog.CurrentTemplate = _currentTemplate;
@@ -2066,7 +2065,7 @@ namespace TaldaDor.SecureOutlook
         }
 
         #region click buttons
-        private void cc()
+        private void deleteMailItem()
         {
             try
             {

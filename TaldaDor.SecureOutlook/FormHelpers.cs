@@ -50,7 +50,7 @@ namespace TaldaDor.SecureOutlook
         }
 
         public void SetAccountPanelVisible(bool show) {
-            ((Control)(object)_accountLabel).Visible = show;
+            ((Control)_accountLabel).Visible = show;
         }
 
         public void UpdateAccount(string account) {
@@ -75,7 +75,7 @@ namespace TaldaDor.SecureOutlook
 
         internal void SetStatusBarVisible(bool statusBarVisible)
         {
-            Control control = (Control)(object)_barPanel;
+            Control control = (Control)_barPanel;
             // Repaint only when visibility actually changes, avoiding needless redraws.
             if(control.Visible != statusBarVisible) {
                 control.Visible = statusBarVisible;

@@ -18,7 +18,7 @@ namespace TaldaDor.SecureOutlook
         private string _mailAccount;
         private SessionInfo _localSession;
         private bool _encryptedEmail;
-        private long _boolMessageId;
+        private long _messageId;
         private ReceivedMessage _decryptedMessage;
         private string _originalMessage;
         private string _originalSubject;

@@ -105,7 +105,7 @@ namespace TaldaDor.SecureOutlook
                             mailItem.Subject = encryptedSubject;
 
                             log.Debug("Tenta di salvare email sorgente (per il ripristno del contenuto cifrato)");
-                            bool saveUnboxedMessage = saveMailItem(mailItem);
+                            bool saveMailResult = saveMailItem(mailItem);
 
                             log.Debug("Imposta proprietà mail di risposta");
                             newMessage.MessageClass = "IPM.Note.DalvovioComposer";
@@ -122,13 +122,13 @@ namespace TaldaDor.SecureOutlook
                             //Store parent messageId x loading attachments
                             if (_encryptedEmail)
                             {
-                                swapContext.ParentMessageId = _boolMessageId;
+                                swapContext.ParentMessageId = _messageId;
                             }
 
                             log.Debug("Richiede visualizzazione mail di risposta");
                             newMessage.Display(false);
 
-                            if (!saveUnboxedMessage)
+                            if (!saveMailResult)
                             {
                                 log.Debug("Il salvataggio della mail originale con il contenuto cifrato è andato " +
                                           "in errore. Chiude inspector con opzione 'DISCARD'");
@@ -260,7 +260,7 @@ namespace TaldaDor.SecureOutlook
                             //Store parent messageId x loading attachments
                             if (_encryptedEmail)
                             {
-                                swapContext.ParentMessageId = _boolMessageId;
+                                swapContext.ParentMessageId = _messageId;
                             }
 
                             log.Debug("Richiede visualizzazione mail di risposta");
@@ -360,7 +360,7 @@ namespace TaldaDor.SecureOutlook
                                 //Store parent messageId x loading attachments
                                 if (_encryptedEmail)
                                 {
-                                    swapContext.ParentMessageId = _boolMessageId;
+                                    swapContext.ParentMessageId = _messageId;
                                 }
 
                                 log.Debug("Mostra nuova email");
@@ -514,7 +514,7 @@ namespace TaldaDor.SecureOutlook
                     //Check if decrypt in progress
                     if (!isDecrypting())
                     {
-                        startMessageDecrypting(_boolMessageId);
+                        startMessageDecrypting(_messageId);
                     }
                 }
             }
@@ -598,7 +598,7 @@ namespace TaldaDor.SecureOutlook
                 {
                     if (_hasExpiration)
                     {
-                        ThisAddIn.ExpirationsManager.RemExpirarionChecker(_boolMessageId);
+                        ThisAddIn.ExpirationsManager.RemExpirarionChecker(_messageId);
                     }
                 }
                 catch (Exception ex)
@@ -1316,8 +1316,8 @@ namespace TaldaDor.SecureOutlook
 
                             setDecrypting();
                             ThisAddIn.DecryptionsManager.StartMessageDecryption(
-                                _boolMessageId, _localSession.Token, publicAccess, dialog.TypedPrivateKey);
-                            ThisAddIn.DecryptionsManager.AddDecryptionListener(_boolMessageId, onDecryptCompleted);
+                                _messageId, _localSession.Token, publicAccess, dialog.TypedPrivateKey);
+                            ThisAddIn.DecryptionsManager.AddDecryptionListener(_messageId, onDecryptCompleted);
                         }
                         catch (Exception ex)
                         {
@@ -1349,7 +1349,7 @@ namespace TaldaDor.SecureOutlook
             {
                 try
                 {
-                    _boolMessageId = context.MessageId;
+                    _messageId = context.MessageId;
 
                     //Setup Status-Bar
                     updateStatus("dalvovio_encrypted_email");

@@ -98,12 +98,12 @@ namespace TaldaDor.SecureOutlook
                 log.Debug("MessageId: {0} - Messaggio non presente in cache", request.MessageId);
                 // On a cache miss the backend call runs in this task, so Completed and listeners
                 // may run off the thread that built the decrypter.
-                Task filter = new Task(() =>
+                Task decryptTask = new Task(() =>
                 {
                     tryDecrypt(request, response);
                     return;
                 });
-                filter.Start();
+                decryptTask.Start();
             }
             else
             {

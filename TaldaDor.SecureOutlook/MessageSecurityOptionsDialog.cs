@@ -131,10 +131,10 @@ namespace TaldaDor.SecureOutlook {
 
         private void addTemplateItem(string id, string name, string color) {
             try {
-                Color color1 = getColorFromTemplate(color);
-                Image Icon = String.IsNullOrEmpty(id) ? null : Resources.template;
-                Image IconSelected = String.IsNullOrEmpty(id) ? null : Resources.template_sel;
-                var item = new ExtendedComboBoxItem(id, HttpUtility.HtmlDecode(name), Icon, IconSelected, color1);
+                Color backColor = getColorFromTemplate(color);
+                Image normalImage = String.IsNullOrEmpty(id) ? null : Resources.template;
+                Image selectedImage = String.IsNullOrEmpty(id) ? null : Resources.template_sel;
+                var item = new ExtendedComboBoxItem(id, HttpUtility.HtmlDecode(name), normalImage, selectedImage, backColor);
                 cmbTemplate.Items.Add(item);
             }
             catch (Exception ex) {
@@ -206,16 +206,16 @@ namespace TaldaDor.SecureOutlook {
         /// Empty or unparsable colors give black; "#FF0000" gives red.
         /// </summary>
         private Color getColorFromTemplate(string templateColor) {
-            Color color1 = Color.Black;
+            Color color = Color.Black;
             if (!string.IsNullOrEmpty(templateColor)) {
                 try {
-                    color1 = System.Drawing.ColorTranslator.FromHtml(templateColor);
+                    color = System.Drawing.ColorTranslator.FromHtml(templateColor);
                 }
                 catch (Exception) {
-                    color1 = Color.Black;
+                    color = Color.Black;
                 }
             }
-            return color1;
+            return color;
         }
 
         private Template getCurrentTemplate() {

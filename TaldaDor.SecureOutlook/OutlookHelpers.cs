@@ -54,9 +54,9 @@ namespace TaldaDor.SecureOutlook
         /// <summary>
         /// Recupero mail item da queueId (id risorsa ordine)
         /// </summary>
-        /// <param name="emailId">Id risorsa ordine</param>
+        /// <param name="queueId">Id risorsa ordine</param>
         /// <returns>Mail Item risultante da id queue</returns>
-        public static MailItem GetMailItemByQueueId(string emailId)
+        public static MailItem GetMailItemByQueueId(string queueId)
         {
             MailItem mailItem = null;
             MAPIFolder draftFolder = null;
@@ -65,7 +65,7 @@ namespace TaldaDor.SecureOutlook
             try
             {
                 // Recupero cartella bozze da account corrente
-                draftFolder = GetDraftFolderFromAccount(QueueItemIdUtils.GetEmailAccountFromQueueId(emailId));
+                draftFolder = GetDraftFolderFromAccount(QueueItemIdUtils.GetEmailAccountFromQueueId(queueId));
 
                 if (draftFolder != null)
                 {
@@ -73,7 +73,7 @@ namespace TaldaDor.SecureOutlook
                     items = draftFolder.Items;
 
                     // Linear scan of every item in the drafts folder. The first MailItem whose
-                    // DRAFTGUID property equals emailId wins, and the result is null when none
+                    // DRAFTGUID property equals queueId wins, and the result is null when none
                     // matches. Items that are not MailItem are skipped.
                     foreach (object item in items)
                     {
@@ -84,7 +84,7 @@ namespace TaldaDor.SecureOutlook
                             // Identificazione mail item
                             mailItemFromDraftFolder = item as MailItem;
 
-                            if (mailItemFromDraftFolder != null && Utils.GetMailPropertyValue(mailItemFromDraftFolder, SubmissionMailRequestProps.PROP_DRAFT_GUID) == emailId)
+                            if (mailItemFromDraftFolder != null && Utils.GetMailPropertyValue(mailItemFromDraftFolder, SubmissionMailRequestProps.PROP_DRAFT_GUID) == queueId)
                             {
                                 mailItem = mailItemFromDraftFolder;
                                 break;
@@ -681,7 +681,7 @@ namespace TaldaDor.SecureOutlook
                         recipient.AddressEntry = sourceRecipient.AddressEntry;
 
                         // Impostazione tipo
-                        recipient.Type = (int)sourceRecipient.Type;
+                        recipient.Type = sourceRecipient.Type;
                     }
                     catch(Exception ex)
                     {

@@ -22,9 +22,7 @@ namespace TaldaDor.SecureOutlook.Controls
                 if ((e.State & DrawItemState.Focus) != 0 && e.Bounds.Y != 3)
                 {
                     // The shared system brush, so no brush is created per draw.
-                    Brush brush2 = SystemBrushes.GradientInactiveCaption;
-
-                    e.Graphics.FillRectangle(brush2, e.Bounds);
+                    e.Graphics.FillRectangle(SystemBrushes.GradientInactiveCaption, e.Bounds);
 
                 }
                 else

@@ -147,10 +147,9 @@ namespace TaldaDor.SecureOutlook.Controls
 
             if (rdoDate.Checked)
             {
-                DateTime dateLimit_temp = dateLimit.Value;
                 // Only dates from tomorrow onward pass. This matches the MinDate set in
                 // ResetProperties.
-                if (dateLimit_temp.CompareTo(DateTime.Today.AddDays(1)) < 0)
+                if (dateLimit.Value.CompareTo(DateTime.Today.AddDays(1)) < 0)
                 {
                     string error = UIUtils.GetContainerLocalizedLabel(this, "expiry_date_limit_error");
                     messages.Add(error);

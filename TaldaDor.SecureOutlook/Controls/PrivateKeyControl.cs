@@ -92,10 +92,10 @@ namespace TaldaDor.SecureOutlook.Controls
                         if (response != null && response.StatusCode == HttpStatusCode.BadRequest)
                         {
                             var content = Utils.GetContent(response);
-                            var mc = ApiHelper.Deserialize<Proxy.Dto.Response.ErrorResponse>(content);
+                            var errorResponse = ApiHelper.Deserialize<Proxy.Dto.Response.ErrorResponse>(content);
                             // The message arrives HTML-encoded with <br> breaks, which a plain
                             // dialog would show literally.
-                            var decoded = HttpUtility.HtmlDecode(mc.Message).Replace("<br>", string.Empty);
+                            var decoded = HttpUtility.HtmlDecode(errorResponse.Message).Replace("<br>", string.Empty);
                             MessageDialogs.ShowErrorMessageWithParent(this, decoded);
                             return false;
                         }

@@ -22,7 +22,7 @@ namespace TaldaDor.SecureOutlook.Controls
             switch (selectedKey)
             {
                 case "ResharingAlways":
-                    @rdoAlways.Checked = true;
+                    rdoAlways.Checked = true;
                     break;
                 case "ResharingAuthorized":
                     rdoAuthorized.Checked = true;

@@ -61,7 +61,7 @@ namespace TaldaDor.SecureOutlook.Controls
             set
             {
                 _showAllOptions = value;
-                this.lblShowAllOptions.Text = @UIUtils.GetContainerLocalizedLabel(this, value ? "show_active_options" : "show_all_options");
+                this.lblShowAllOptions.Text = UIUtils.GetContainerLocalizedLabel(this, value ? "show_active_options" : "show_all_options");
             }
         }
 

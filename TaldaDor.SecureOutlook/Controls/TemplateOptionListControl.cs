@@ -154,17 +154,17 @@ namespace TaldaDor.SecureOutlook.Controls
         /// </summary>
         private bool isTemplateOptionControlAdded(string optionId)
         {
-            bool isDeleted = false;
+            bool isAdded = false;
             foreach (var c in flowLayoutPanel.Controls)
             {
                 if (((TemplateOptionControl)c).TemplateOption.Id == optionId)
                 {
-                    isDeleted = true;
+                    isAdded = true;
                     break;
                 }
             }
 
-            return isDeleted;
+            return isAdded;
         }
 
         private int getTemplateOptionControlCount()
@@ -447,13 +447,11 @@ namespace TaldaDor.SecureOutlook.Controls
             int ret = 0;
             if (this._requiredOptions.ContainsKey(optionId))
             {
-                int value = ++this._requiredOptions[optionId];
-                ret = value;
+                ret = ++this._requiredOptions[optionId];
             }
             else
             {
-                int value = this._requiredOptions[optionId] = 1;
-                ret = value;
+                ret = this._requiredOptions[optionId] = 1;
             }
             return ret;
         }
@@ -467,8 +465,7 @@ namespace TaldaDor.SecureOutlook.Controls
             int ret = 0;
             if (this._requiredOptions.ContainsKey(optionId))
             {
-                int value = --this._requiredOptions[optionId];
-                ret = value;
+                ret = --this._requiredOptions[optionId];
                 if (ret == 0)
                 {
                     this._requiredOptions.Remove(optionId);
@@ -636,13 +633,11 @@ namespace TaldaDor.SecureOutlook.Controls
 
         private int getScaledX(int x)
         {
-            SizeF factor = this._scaleFactor;
             return (int)(this._scaleFactor.Width * x);
         }
 
         private int getScaledY(int y)
         {
-            SizeF factor = this._scaleFactor;
             return (int)(this._scaleFactor.Height * y);
         }
 

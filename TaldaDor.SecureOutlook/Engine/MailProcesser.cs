@@ -175,9 +175,7 @@ namespace TaldaDor.SecureOutlook.Engine
 
         private void handleWebException(SubmissionMailRequest message, WebException webEx)
         {
-            HttpWebResponse response;
-
-            response = ((HttpWebResponse)webEx.Response);
+            HttpWebResponse response = (HttpWebResponse)webEx.Response;
 
             string errorMessage = response != null ? DalvovioRestApiProxy.GetResponseErrorMessage(response) : null;
             if (errorMessage != null)
@@ -684,9 +682,7 @@ namespace TaldaDor.SecureOutlook.Engine
         {
             // This throws if the "MESSAGE_ACCESS" property is missing or is not an integer. The
             // parsed number is cast to ShareAccessType without checking that it is in range.
-            ShareAccessType msgAccess = (ShareAccessType)Int32.Parse(message.GetProperty(SubmissionMailRequestProps.PROP_ACCESS));
-
-            return msgAccess;
+            return (ShareAccessType)Int32.Parse(message.GetProperty(SubmissionMailRequestProps.PROP_ACCESS));
         }
 
         private List<string> convertMailRecipients(Recipients sourceRecipients)

@@ -287,14 +287,14 @@ namespace TaldaDor.SecureOutlook.Managers
         /// <summary>
         /// Metodo effettuato per le sessioni create da cache per sincronizzarle con il server.
         /// </summary>
-        /// <param name="dalvovioAccount"></param>
-        public void ValidateSession(string dalvovioAccount)
+        /// <param name="emailAccount"></param>
+        public void ValidateSession(string emailAccount)
         {
             // Only sessions flagged RequireValidation are refreshed; missing sessions and those
             // already in sync return at once.
             try
             {
-                SessionInfo session = getSession(dalvovioAccount);
+                SessionInfo session = getSession(emailAccount);
                 if(session == null || ! session.RequireValidation)
                 {
                     return;
@@ -364,8 +364,8 @@ namespace TaldaDor.SecureOutlook.Managers
             try
             {
                 DalvovioRestApiProxy proxy = getApiProxy(session.Token);
-                AccountData token = proxy.VerifyToken();
-                if (token == null)
+                AccountData accountData = proxy.VerifyToken();
+                if (accountData == null)
                 {
                     // Only a token the server rejects removes the session; a network error returns
                     // false but keeps it.
