@@ -79,11 +79,11 @@ namespace TaldaDor.SecureOutlook
             // Returns null when no MESSAGE_ACCESS entry exists.
             get
             {
-                return this.GetProperty("MESSAGE_ACCESS");
+                return this.GetProperty(SubmissionMailRequestProps.PROP_ACCESS);
             }
             set
             {
-                this.SetProperty("MESSAGE_ACCESS", value);
+                this.SetProperty(SubmissionMailRequestProps.PROP_ACCESS, value);
             }
         }
 
@@ -113,13 +113,13 @@ namespace TaldaDor.SecureOutlook
         {
             get
             {
-                return this.GetProperty( "MESSAGE_TEMPLATE" );
+                return this.GetProperty( SubmissionMailRequestProps.PROP_TEMPLATE );
             }
             // Setting only the id leaves MESSAGE_TEMPLATE_DATA as it was, so Template can then
             // return data that belongs to a different id.
             set
             {
-                this.SetProperty( "MESSAGE_TEMPLATE", value );
+                this.SetProperty( SubmissionMailRequestProps.PROP_TEMPLATE, value );
             }
         }
 
@@ -130,11 +130,11 @@ namespace TaldaDor.SecureOutlook
         {
             get
             {
-                return this.GetProperty("PERSONAL_KEY");
+                return this.GetProperty(SubmissionMailRequestProps.PROP_PERSONAL_KEY);
             }
             set
             {
-                this.SetProperty("PERSONAL_KEY", value);
+                this.SetProperty(SubmissionMailRequestProps.PROP_PERSONAL_KEY, value);
             }
         }
 
@@ -145,11 +145,11 @@ namespace TaldaDor.SecureOutlook
         {
             get
             {
-                return this.GetProperty("PERSONAL_KEY_HINT");
+                return this.GetProperty(SubmissionMailRequestProps.PROP_PERSONAL_KEY_HINT);
             }
             set
             {
-                this.SetProperty("PERSONAL_KEY_HINT", value);
+                this.SetProperty(SubmissionMailRequestProps.PROP_PERSONAL_KEY_HINT, value);
             }
         }
 
@@ -236,7 +236,7 @@ namespace TaldaDor.SecureOutlook
             // The template stays null when there is no MESSAGE_TEMPLATE_DATA entry.
             Domain.Template template = null;
 
-            var templateData = GetProperty("MESSAGE_TEMPLATE_DATA");
+            var templateData = GetProperty(SubmissionMailRequestProps.PROP_TEMPLATE_DATA);
             if (templateData != null)
             {
                 template = JsonConvert.DeserializeObject<Domain.Template>(templateData);
@@ -261,8 +261,8 @@ namespace TaldaDor.SecureOutlook
             });
             // The id is written alongside the data so that TemplateId reads match the serialized
             // template.
-            this.SetProperty("MESSAGE_TEMPLATE", template.Id);
-            this.SetProperty("MESSAGE_TEMPLATE_DATA", templateData);
+            this.SetProperty(SubmissionMailRequestProps.PROP_TEMPLATE, template.Id);
+            this.SetProperty(SubmissionMailRequestProps.PROP_TEMPLATE_DATA, templateData);
         }
 
         #endregion

@@ -215,7 +215,7 @@ namespace TaldaDor.SecureOutlook.Domain
         /// <returns>true si se permite ak descarga de los archivo, false en caso contrario</returns>
         public Boolean PermitDownload() 
         {
-            var downloadSetting = this.GetTemplateOption("denyDownload");
+            var downloadSetting = this.GetTemplateOption(TemplateOption.DenyDownloadOptionId);
             return ( downloadSetting == null ) || !downloadSetting.Active;
         }
     }
