@@ -84,7 +84,7 @@ namespace TaldaDor.SecureOutlook
         void AddDecryptedEmail(String mailEntryId, String storeId, string mailBody);
         void RemDecryptedEmail(String mailEntryId, string storeId);
         DecryptedEmail GetDecryptedEmail(String mailEntryId, string storeId);
-        List<DecryptedEmail> GetEncryptedEMails();
+        List<DecryptedEmail> GetDecryptedEmails();
 
         #region Gestión de configuraciones personales
         /// <summary>

@@ -755,7 +755,7 @@ namespace TaldaDor.SecureOutlook
 		/// <summary>
 		/// This returns every row of DecryptedEMail with its stored body.
 		/// </summary>
-		public List<DecryptedEmail> GetEncryptedEMails(){
+		public List<DecryptedEmail> GetDecryptedEmails(){
 			List<DecryptedEmail> resp = new List<DecryptedEmail>();
 			SQLiteDataReader reader = null;
 			try {
