@@ -259,7 +259,7 @@ namespace TaldaDor.SecureOutlook
 		/// <summary>
 		/// The status defaults to ENQUEUED, and rows come back oldest first by CreationDate text.
 		/// </summary>
-		public List<SubmissionMailRequest> GetSubmissionMailRequests(String status = "ENQUEUED"){
+		public List<SubmissionMailRequest> GetSubmissionMailRequests(String status = SubmissionMailRequestStatus.ENQUEUED){
 			List<SubmissionMailRequest> resp = new List<SubmissionMailRequest>();
 			SQLiteDataReader reader = null;
 			try{
