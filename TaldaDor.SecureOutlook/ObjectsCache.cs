@@ -16,7 +16,7 @@ namespace TaldaDor.SecureOutlook
         /// </summary>
         public ObjectsCache(ObjectCacheKeyExtractor<K,T> extractor, int maxCacheSize, bool enableMoveToHeadLastUsedItem = true)
         {
-            _contents = new System.Collections.Generic.List<ObjectsCache<T, K>.CacheItem<T, K>>();
+            _contents = new System.Collections.Generic.List<CacheItem<T, K>>();
             _maxSize = maxCacheSize;
             _keyExtractor = extractor;
             _moveToHeadLastUsedItem = enableMoveToHeadLastUsedItem;

@@ -16,11 +16,11 @@ namespace TaldaDor.SecureOutlook
             return string.Format("{0}-{1}", emailAccountCoded, uniqueId);
         }
 
-        public static string GetEmailAccountFromQueueId(string emailId)
+        public static string GetEmailAccountFromQueueId(string queueId)
         {
             // Base64 output never holds '-', so the text before the first dash is the whole
             // encoded account; Split leaves that part intact even though the GUID contains dashes.
-            return decodeEmailAccount(emailId.Split('-')[0]);
+            return decodeEmailAccount(queueId.Split('-')[0]);
         }
 
         private static string encodeEmailAccount(string emailAccount)
